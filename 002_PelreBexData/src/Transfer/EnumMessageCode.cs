@@ -6,6 +6,20 @@ namespace PelreBex.Data.Transfer
     [ProtoBuf.ProtoContract()]
     public enum EnumMessageCode
     {
+        #region Client
+        /// <summary>
+        /// 客户端网络已关闭
+        /// </summary>
+        [EnumText("网络未连接,请检查网络设置")]
+        NetWorkClose = -100,
+
+        /// <summary>
+        /// 客户端数据格式错误
+        /// </summary>
+        [EnumText("数据格式错误")]
+        DataFormartError = -101,
+        #endregion
+
         #region Base
         /// <summary>
         /// 系统异常

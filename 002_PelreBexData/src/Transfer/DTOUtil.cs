@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using ProtoBuf.Meta;
+
+namespace PelreBex.Data.Transfer
+{
+    /// <summary>
+    /// 数据对象工具(protobuf)
+    /// </summary>
+    public static class DTOUtil
+    {
+        private static readonly RuntimeTypeModel s_model = CreateModel();
+        private static readonly ConcurrentDictionary<Type, bool> s_rigTypes = new ConcurrentDictionary<Type, bool>();
+
+        public static DTORig CreateCode(EnumMessageCode code)
+        {
+            return new DTORig { MsgCode = (int)code };
+        }
+
+        public static DTORig<T> CreateDTO<T>(EnumMessageCode code, T data) where T : DTOBase
+        {
+            return new DTORig<T> { MsgCode = (int)code, Data = data };
+        }
+
+        /// <summary>
+        /// 解析失败时返回DataFormartError
+        /// </summary>
+        public static DTORig CreateDTOFromBytes(byte[] bytes)
+        {
+            try
+            {
+                return FromBytes<DTORig>(bytes);
+            }
+            catch (Exception ex)
+            {
+                var dto = CreateCode(EnumMessageCode.DataFormartError);
+                dto.LocalState = ex.Message;
+                return dto;
+            }
+        }
+
+        /// <summary>
+        /// 解析失败时返回DataFormartError
+        /// </summary>
+        public static DTORig<T> CreateDTOFromBytes<T>(byte[] bytes) where T : DTOBase
+        {
+            try
+            {
+                return FromBytes<DTORig<T>>(bytes);
+            }
+            catch (Exception ex)
+            {
+                var dto = CreateDTO<T>(EnumMessageCode.DataFormartError, null);
+                dto.LocalState = ex.Message;
+                return dto;
+            }
+        }
+
+        public static byte[] ToBytes<T>(T value)
+        {
+            Prepare(value == null ? typeof(T) : value.GetType());
+            using (var ms = new MemoryStream())
+            {
+                s_model.Serialize(ms, (object)value);
+                return ms.ToArray();
+            }
+        }
+
+        public static T FromBytes<T>(byte[] bytes)
+        {
+            Prepare(typeof(T));
+            using (var ms = new MemoryStream(bytes ?? new byte[0]))
+            {
+                return (T)s_model.Deserialize(ms, null, typeof(T));
+            }
+        }
+
+        private static RuntimeTypeModel CreateModel()
+        {
+            var model = RuntimeTypeModel.Create();
+            model.Add(typeof(DTORig), true);
+            return model;
+        }
+
+        // DTORig<T>不作为DTORig的子类型登记, 而是单独登记: 1,2与DTORig相同, 3为Data
+        private static void Prepare(Type type)
+        {
+            if (!type.IsGenericType || type.GetGenericTypeDefinition() != typeof(DTORig<>) || s_rigTypes.ContainsKey(type))
+            {
+                return;
+            }
+            lock (s_model)
+            {
+                if (!s_rigTypes.ContainsKey(type))
+                {
+                    s_model.Add(type, false).Add(1, "MsgCode").Add(2, "LocalState").Add(3, "Data");
+                    s_rigTypes[type] = true;
+                }
+            }
+        }
+    }
+}
