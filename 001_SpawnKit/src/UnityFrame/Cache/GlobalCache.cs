@@ -15,6 +15,13 @@ namespace UnityFrame.Cache
             _session.GameApiUrl = "http://203.0.113.10:8009/game.do";
             _session.OpenApiUrl = "http://203.0.113.10:8009/open.do";
 
+            var api = Environment.GetEnvironmentVariable("SPAWNKIT_API"); //设置时替换两个API地址的scheme/host/port
+            if (!string.IsNullOrEmpty(api))
+            {
+                _session.GameApiUrl = new Uri(new Uri(api), new Uri(_session.GameApiUrl).PathAndQuery).ToString();
+                _session.OpenApiUrl = new Uri(new Uri(api), new Uri(_session.OpenApiUrl).PathAndQuery).ToString();
+            }
+
             _session.VersionNo = "3"; //当前的VersionNo
 
         }
