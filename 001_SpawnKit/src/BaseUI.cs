@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityFrame.Control;
 
 public class BaseUI : MonoBehaviour {
 

@@ -1,4 +1,3 @@
-using Client_Data;
 
 public class CountDown
 {

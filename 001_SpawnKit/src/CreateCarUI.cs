@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using PelreBex.Data.Transfer;
+using PelreBex.Data;
 using UnityFrame.Cache;
 using System.Collections.Generic;
 using UnityFrame.HttpClient.TALLELIO;
@@ -432,20 +433,20 @@ public class CreateCarUI : BaseUI {
 			if( accelerationCost != null && accelerationCost.Count >0 ){
 				StaticAssetItem csa = accelerationCost[0];
 				accelerationPriceValue.text = csa.Value.ToString() ;
-				accelerationPriceType.spriteName = csa.AssetType == (int)EnumAsset.Diamond ?  "upgradeDiamondBtn" : "upgradeMoneyBtn";
+				accelerationPriceType.spriteName = csa.AssetType == (int)EnumAssetType.Diamond ?  "upgradeDiamondBtn" : "upgradeMoneyBtn";
 			}
 
 			if( highSpeedCost != null && highSpeedCost.Count >0 ){
 				StaticAssetItem csa = highSpeedCost[0];
 				highSpeedPriceValue.text = csa.Value.ToString() ;
-				highSpeedPriceType.spriteName = csa.AssetType == (int)EnumAsset.Diamond ?  "upgradeDiamondBtn" : "upgradeMoneyBtn";
+				highSpeedPriceType.spriteName = csa.AssetType == (int)EnumAssetType.Diamond ?  "upgradeDiamondBtn" : "upgradeMoneyBtn";
 
 			}
 
 			if( fuelCost != null && fuelCost.Count >0 ){
 				StaticAssetItem csa = fuelCost[0];
 				fuelEconomyValue.text = csa.Value.ToString() ;
-				fuelEconomyType.spriteName = csa.AssetType == (int)EnumAsset.Diamond ?  "upgradeDiamondBtn" : "upgradeMoneyBtn";
+				fuelEconomyType.spriteName = csa.AssetType == (int)EnumAssetType.Diamond ?  "upgradeDiamondBtn" : "upgradeMoneyBtn";
 			}
 
 		}
@@ -481,7 +482,7 @@ public class CreateCarUI : BaseUI {
 				string type = Strings.getCostNameByType(csa.AssetType);
 				buyPrice.text = "[b]" + string.Format(Strings.TXT_UNLOCK_CAR, csa.Value,type) + "[-]";
 				costTF.text = csa.Value.ToString();
-				if( csa.AssetType == (int)EnumAsset.Money)
+				if( csa.AssetType == (int)EnumAssetType.Fund)
 				{
 					buyBtn.spriteName = "goumai1";
 				}else{

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Client_Data;
 
 public class DataLoading : MonoBehaviour {
     public GameObject goBg;//灰色背景

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Client_Data;
 
 public class FocusMenu : MonoBehaviour
 {

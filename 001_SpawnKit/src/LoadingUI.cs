@@ -2,10 +2,8 @@ using UnityEngine;
 using System.Collections;
 using UnityFrame.HttpClient.TALLELIO;
 using PelreBex.Data.Transfer;
-using UnityFrame.Utility;
 using UnityFrame.AndroidApi;
 using UnityFrame.Cache;
-using UnityFrame.NetWork;
 
 public class LoadingUI : BaseUI
 {

@@ -11,7 +11,7 @@ using System.Collections;
 using PelreBex.Data.Transfer;
 using System.Collections.Generic;
 using System.Text;
-using UnityFrame.Common;
+using PelreBex.Data;
 using UnityFrame.Cache;
 
 public class MissionUI : BaseUI {
@@ -123,10 +123,10 @@ public class MissionUI : BaseUI {
         // Only the first prize is shown. A prize type other than diamond or coin keeps whatever
         // icon was set before.
         StaticMissionPrizeItem reward = mission.PrizeList[0];
-        if (reward.PrizeType == (int)EnumMissionPrize.Diamond) {
+        if (reward.PrizeType == (int)EnumAssetType.Diamond) {
             rewardIcon.spriteName = "diamond";
             rewardIcon.MakePixelPerfect();
-        }else if (reward.PrizeType == (int)EnumMissionPrize.Coin) {
+        }else if (reward.PrizeType == (int)EnumAssetType.Coin) {
             rewardIcon.spriteName = "money";
             rewardIcon.MakePixelPerfect();
         }

@@ -1984,7 +1984,7 @@ public class PlayerController : MonoBehaviour
 
 	void MissionInit()
 	{
-		if (DataHolder.Instance().game_mode != EnumGameMode.Main) {
+		if (DataHolder.Instance().game_mode != DataHolder.GAME_MODE.PASS) {
 			SpawnKit.SpawnTrack.instance.SetTrackIdx(-1);
 			return;
 		}

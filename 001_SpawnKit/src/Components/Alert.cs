@@ -11,7 +11,7 @@ namespace Components
             WARN
         }
 
-        public static void Show(Transform Root, string Message, System.Action okHandler, string layerName = "UI", TYPE type = TYPE.NORMAL)
+        public static void Show(Transform Root, string Message, System.Action okHandler = null, string layerName = "UI", TYPE type = TYPE.NORMAL)
         {
             if (type == TYPE.WARN)
             {

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Client_Data;
 
 namespace Components
 {

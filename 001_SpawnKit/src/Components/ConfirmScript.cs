@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Client_Data;
 
 namespace Components
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Client_Data;
 
 namespace Components
 {

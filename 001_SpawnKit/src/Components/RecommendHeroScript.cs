@@ -8,6 +8,7 @@
  */
 using UnityEngine;
 using System;
+using PelreBex.Data;
 
 namespace Components
 {
@@ -103,11 +104,11 @@ namespace Components
                 if (conf.AssetList != null && conf.AssetList.Count > 0)
                 {
                     PelreBex.Data.Transfer.StaticAssetItem asset = conf.AssetList[0];
-                    if (asset.AssetType == (int)FixAssetType.typeDiamond && asset.Value > DataHolder.GetDiamond())
+                    if (asset.AssetType == (int)EnumAssetType.Diamond && asset.Value > DataHolder.GetDiamond())
                     {
                         diamondTip.SetActive(true);
                     }
-                    else if (asset.AssetType == (int)FixAssetType.typeCoin && asset.Value > DataHolder.GetCoin())
+                    else if (asset.AssetType == (int)EnumAssetType.Coin && asset.Value > DataHolder.GetCoin())
                     {
                         coinTip.SetActive(true);
                     }

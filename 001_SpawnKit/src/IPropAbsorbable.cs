@@ -1,0 +1,6 @@
+/*
+ * Marks the props a magnet may pull when MagnetCollider.enableProp is on.
+ */
+public interface IPropAbsorbable
+{
+}
