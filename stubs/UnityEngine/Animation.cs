@@ -38,7 +38,6 @@ namespace UnityEngine
     public class Animation : Behaviour
     {
         public AnimationClip clip;
-        public WrapMode wrapMode;
         readonly List<AnimationClip> clips = new List<AnimationClip>();
         [NonSerialized]
         Dictionary<string, AnimationState> states;
@@ -58,19 +57,14 @@ namespace UnityEngine
                 if (states == null)
                 {
                     states = new Dictionary<string, AnimationState>();
-                    if (clip != null)
-                        Add(clip);
-                    foreach (AnimationClip c in clips)
-                        Add(c);
+                    foreach (AnimationClip c in clip == null ? clips : new List<AnimationClip>(clips) { clip })
+                    {
+                        if (!states.ContainsKey(c.name))
+                            states[c.name] = new AnimationState { name = c.name, clip = c, wrapMode = c.wrapMode };
+                    }
                 }
                 return states;
             }
-        }
-
-        void Add(AnimationClip c)
-        {
-            if (!states.ContainsKey(c.name))
-                states[c.name] = new AnimationState { name = c.name, clip = c, wrapMode = c.wrapMode };
         }
 
         public AnimationState this[string name]
@@ -164,7 +158,6 @@ namespace UnityEngine
     public class ParticleEmitter : Component
     {
         public bool enabled = true;
-        public bool emit = true;
         public float maxSize = 1f;
         public float maxEmission = 10f;
 

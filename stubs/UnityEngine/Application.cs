@@ -61,17 +61,18 @@ namespace UnityEngine
 
         public static float deltaTime
         {
-            get { return Engine.deltaTime; }
+            get { return Engine.FrameTime; }
         }
 
         public static float smoothDeltaTime
         {
-            get { return Engine.deltaTime; }
+            get { return Engine.FrameTime; }
         }
 
+        // No time runs outside frames here, so this is the simulated time too.
         public static float realtimeSinceStartup
         {
-            get { return Engine.realtime; }
+            get { return Engine.time; }
         }
 
         public static int frameCount
@@ -79,11 +80,6 @@ namespace UnityEngine
             get { return Engine.frameCount; }
         }
 
-        public static float timeScale
-        {
-            get { return Engine.timeScale; }
-            set { Engine.timeScale = value; }
-        }
     }
 
     public static class Debug
@@ -301,22 +297,6 @@ namespace UnityEngine
         {
             Values[key] = value ?? string.Empty;
             Write();
-        }
-
-        public static int GetInt(string key, int defaultValue = 0)
-        {
-            int v;
-            return int.TryParse(GetString(key, null), out v) ? v : defaultValue;
-        }
-
-        public static void SetInt(string key, int value)
-        {
-            SetString(key, value.ToString());
-        }
-
-        public static bool HasKey(string key)
-        {
-            return Values.ContainsKey(key);
         }
     }
 }

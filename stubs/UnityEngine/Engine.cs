@@ -18,7 +18,8 @@
 //                                        (a request stays pending until the frame that resumes its waiters)
 //   Engine.Quitting                      set by Application.Quit
 //   Engine.Reset()                       for tests: drops every object (no messages), the scene and prefab
-//                                        registries, time, input, coroutines, invokes and pending work
+//                                        registries, time, input, coroutines, invokes and pending work; the SDK
+//                                        stand-in is signed out and unpaid again, PlayerPrefs are read anew
 //   Engine.Objects                       the live scene objects (DontDestroyOnLoad ones included)
 //   Input.Press(key)                     key down during the next frame (then up)
 // Messages (Awake, Start, Update, ...) are found by name on the script's class and its bases, public or not,
@@ -53,9 +54,6 @@ namespace UnityEngine
 
         internal static int frameCount;
         internal static float time;
-        internal static float realtime;
-        internal static float deltaTime = FrameTime;
-        internal static float timeScale = 1f;
         internal static string loadedLevel = string.Empty;
 
         class Invocation
@@ -63,7 +61,6 @@ namespace UnityEngine
             public MonoBehaviour owner;
             public string method;
             public float due;
-            public float repeat;
         }
 
         public static bool Quitting { get; internal set; }
@@ -126,9 +123,6 @@ namespace UnityEngine
             levelToLoad = null;
             frameCount = 0;
             time = 0f;
-            realtime = 0f;
-            deltaTime = FrameTime;
-            timeScale = 1f;
             loadedLevel = string.Empty;
             Quitting = false;
             Input.Reset();
@@ -142,9 +136,7 @@ namespace UnityEngine
             try
             {
                 frameCount++;
-                realtime += FrameTime;
-                deltaTime = FrameTime * timeScale;
-                time += deltaTime;
+                time += FrameTime;
                 Input.BeginFrame();
                 var consumed = waits.FindAll(IsDone);
 
@@ -309,10 +301,6 @@ namespace UnityEngine
             }
             prefabs[path] = prefab;
             return prefab;
-        }
-
-        internal static void UnloadAsset(Object asset)
-        {
         }
 
         // ---- objects and lifecycle
@@ -644,19 +632,14 @@ namespace UnityEngine
 
         // ---- Invoke
 
-        internal static void Invoke(MonoBehaviour owner, string method, float delay, float repeat)
+        internal static void Invoke(MonoBehaviour owner, string method, float delay)
         {
-            invokes.Add(new Invocation { owner = owner, method = method, due = time + delay, repeat = repeat });
+            invokes.Add(new Invocation { owner = owner, method = method, due = time + delay });
         }
 
         internal static void CancelInvoke(MonoBehaviour owner, string method)
         {
             invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return invokes.Exists(i => i.owner == (object)owner && i.method == method);
         }
 
         static void RunInvokes()
@@ -665,10 +648,7 @@ namespace UnityEngine
             {
                 if (i.due > time + 1e-4f || !invokes.Contains(i))
                     continue;
-                if (i.repeat > 0f)
-                    i.due += i.repeat;
-                else
-                    invokes.Remove(i);
+                invokes.Remove(i);
                 if (i.owner.destroyed)
                     continue;
                 MethodInfo m = FindMethod(i.owner.GetType(), i.method, null, false);

@@ -35,12 +35,6 @@ namespace UnityEngine
             Attach(tf);
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components)
-                AddComponent(t);
-        }
-
         public Transform transform
         {
             get { return tf; }
@@ -110,11 +104,6 @@ namespace UnityEngine
                 CollectActive(c, into);
         }
 
-        public bool CompareTag(string tag)
-        {
-            return this.tag == tag;
-        }
-
         public T AddComponent<T>() where T : Component
         {
             return (T)AddComponent(typeof(T));
@@ -176,37 +165,26 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>()
         {
-            return GetComponentInChildren<T>(false);
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            T[] all = GetComponentsInChildren<T>(includeInactive);
+            T[] all = GetComponentsInChildren<T>();
             return all.Length > 0 ? all[0] : default(T);
         }
 
+        // Active objects only (in a prefab: those active themselves).
         public T[] GetComponentsInChildren<T>()
         {
-            return GetComponentsInChildren<T>(false);
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
-        {
             var list = new List<T>();
-            Collect(tf, includeInactive, list);
+            Collect(tf, list);
             return list.ToArray();
         }
 
-        static void Collect<T>(Transform t, bool includeInactive, List<T> into)
+        static void Collect<T>(Transform t, List<T> into)
         {
             GameObject go = t.gameObject;
-            if (!includeInactive && !go.activeInHierarchy && !go.isAsset)
-                return;
-            if (go.isAsset && !includeInactive && !go.activeSelfFlag)
+            if (go.isAsset ? !go.activeSelfFlag : !go.activeInHierarchy)
                 return;
             into.AddRange(go.GetComponents<T>());
             foreach (Transform c in t.children)
-                Collect(c, includeInactive, into);
+                Collect(c, into);
         }
 
         public void SendMessage(string methodName)

@@ -8,21 +8,15 @@ namespace UnityEngine
     public enum KeyCode
     {
         None = 0,
-        Backspace = 8,
         Return = 13,
         Escape = 27,
-        Space = 32,
         UpArrow = 273,
         DownArrow = 274,
         RightArrow = 275,
         LeftArrow = 276,
-        Menu = 319,
         Mouse0 = 323,
-        Mouse1 = 324,
         JoystickButton0 = 330,
-        JoystickButton1 = 331,
-        JoystickButton2 = 332,
-        JoystickButton3 = 333
+        JoystickButton1 = 331
     }
 
     public static class Input

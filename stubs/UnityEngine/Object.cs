@@ -77,12 +77,6 @@ namespace UnityEngine
                 Engine.QueueDestroy(obj, t);
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            if (!IsNull(obj))
-                Engine.DestroyNow(obj);
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -92,12 +86,12 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original)
         {
-            return Clone(original, null);
+            return Clone(original);
         }
 
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
-            Object copy = Clone(original, null);
+            Object copy = Clone(original);
             Transform t = copy is GameObject ? ((GameObject)copy).transform : ((Component)copy).transform;
             t.position = position;
             t.rotation = rotation;
@@ -106,13 +100,13 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)Clone(original, null);
+            return (T)Clone(original);
         }
 
         // Copies the tree of the original's GameObject. Scripts' fields are copied as Unity serializes them
-        // (public or [SerializeField], not [NonSerialized]); the stand-in's own components copy all their state.
+        // (public fields and auto-properties, not [NonSerialized]); the stand-in's own components copy all their state.
         // References to objects inside the copied tree are re-pointed to their copies.
-        static Object Clone(Object original, Transform parent)
+        static Object Clone(Object original)
         {
             if (IsNull(original))
                 throw new ArgumentException("The Object you want to instantiate is null.");
@@ -181,7 +175,7 @@ namespace UnityEngine
                 {
                     if (f.IsDefined(typeof(NonSerializedAttribute)) || (f.IsInitOnly && !own))
                         continue;
-                    if (!own && !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null && !f.Name.StartsWith("<"))
+                    if (!own && !f.IsPublic && !f.Name.StartsWith("<"))
                         continue;
                     f.SetValue(dst, CopyValue(f.GetValue(src), map));
                 }
@@ -223,11 +217,6 @@ namespace UnityEngine
             }
             return v;
         }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute
-    {
     }
 
     [AttributeUsage(AttributeTargets.Field)]

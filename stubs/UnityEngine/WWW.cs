@@ -29,11 +29,6 @@ namespace UnityEngine
             fields.Add(new KeyValuePair<string, string>(fieldName, value));
         }
 
-        public void AddField(string fieldName, int i)
-        {
-            AddField(fieldName, i.ToString());
-        }
-
         public byte[] data
         {
             get
@@ -64,10 +59,6 @@ namespace UnityEngine
         }
 
         public WWW(string url, WWWForm form) : this(url, form.data, form.headers)
-        {
-        }
-
-        public WWW(string url, byte[] postData) : this(url, postData, null)
         {
         }
 
@@ -113,11 +104,6 @@ namespace UnityEngine
                 errorText = e.InnerException != null ? e.InnerException.Message : e.Message;
             }
             done = true;
-        }
-
-        public string url
-        {
-            get { return requestUrl; }
         }
 
         public bool isDone
