@@ -154,9 +154,10 @@ namespace UnityEngine
                         Send(mb, "Start");
                     }
                 }
-                foreach (MonoBehaviour mb in scripts)
+                // a script switched on during this pass updates from the next frame on
+                foreach (MonoBehaviour mb in scripts.FindAll(mb => Runs(mb) && mb.started))
                 {
-                    if (Runs(mb) && mb.started)
+                    if (Runs(mb))
                         Send(mb, "Update");
                 }
                 foreach (object w in waits)
