@@ -2257,6 +2257,8 @@ public class PlayerController : MonoBehaviour
 	
 	void MissionOnContinue()
 	{
+		SoundManager2.instance.MuteBGM (false);
+		SoundManager2.instance.MuteSND (false);
 		Application.LoadLevel(EnumScene.Mission.ToString());
 	}
 
