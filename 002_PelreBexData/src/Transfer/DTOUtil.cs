@@ -23,38 +23,14 @@ namespace PelreBex.Data.Transfer
             return new DTORig<T> { MsgCode = (int)code, Data = data };
         }
 
-        /// <summary>
-        /// 解析失败时返回DataFormartError
-        /// </summary>
         public static DTORig CreateDTOFromBytes(byte[] bytes)
         {
-            try
-            {
-                return FromBytes<DTORig>(bytes);
-            }
-            catch (Exception ex)
-            {
-                var dto = CreateCode(EnumMessageCode.DataFormartError);
-                dto.LocalState = ex.Message;
-                return dto;
-            }
+            return FromBytes<DTORig>(bytes);
         }
 
-        /// <summary>
-        /// 解析失败时返回DataFormartError
-        /// </summary>
         public static DTORig<T> CreateDTOFromBytes<T>(byte[] bytes) where T : DTOBase
         {
-            try
-            {
-                return FromBytes<DTORig<T>>(bytes);
-            }
-            catch (Exception ex)
-            {
-                var dto = CreateDTO<T>(EnumMessageCode.DataFormartError, null);
-                dto.LocalState = ex.Message;
-                return dto;
-            }
+            return FromBytes<DTORig<T>>(bytes);
         }
 
         public static byte[] ToBytes<T>(T value)
