@@ -264,6 +264,7 @@ public class CreateRoleUI : BaseUI {
 
 		DTOHeroItem newHero = userHeroList[0];
 
+		DataHolder.UpdateAsset(result.Data.AssetList);
 		DataHolder.UpdateHeroItem(newHero);
 
 		currentSelectRoleTile.checkIfOwnThis();
