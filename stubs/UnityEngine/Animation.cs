@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's animation and particles: nothing moves or is drawn. Components keep their
-// clips, states, speed and playing flags for the scripts to read back.
+// clips and states (speed, time, wrap mode) for the scripts to set.
 using System;
 using System.Collections.Generic;
 
@@ -8,30 +8,18 @@ namespace UnityEngine
     public enum WrapMode
     {
         Default = 0,
-        Once = 1,
-        Clamp = 1,
-        Loop = 2,
-        PingPong = 4,
-        ClampForever = 8
+        Loop = 2
     }
 
     public class AnimationClip : Object
     {
-        public WrapMode wrapMode;
-
-        public float length
-        {
-            get { return 1f; }
-        }
     }
 
     public class AnimationState : Object
     {
-        public AnimationClip clip;
         public float speed = 1f;
         public float time;
         public WrapMode wrapMode;
-        public bool enabled;
     }
 
     // Legacy Animation: its clips (clip and those added with AddClip) are reachable by name as states.
@@ -41,7 +29,6 @@ namespace UnityEngine
         readonly List<AnimationClip> clips = new List<AnimationClip>();
         [NonSerialized]
         Dictionary<string, AnimationState> states;
-        string playing;
 
         public void AddClip(AnimationClip clip, string newName)
         {
@@ -50,7 +37,7 @@ namespace UnityEngine
             states = null;
         }
 
-        Dictionary<string, AnimationState> States
+        public AnimationState this[string name]
         {
             get
             {
@@ -60,25 +47,12 @@ namespace UnityEngine
                     foreach (AnimationClip c in clip == null ? clips : new List<AnimationClip>(clips) { clip })
                     {
                         if (!states.ContainsKey(c.name))
-                            states[c.name] = new AnimationState { name = c.name, clip = c, wrapMode = c.wrapMode };
+                            states[c.name] = new AnimationState { name = c.name };
                     }
                 }
-                return states;
-            }
-        }
-
-        public AnimationState this[string name]
-        {
-            get
-            {
                 AnimationState s;
-                return States.TryGetValue(name, out s) ? s : null;
+                return states.TryGetValue(name, out s) ? s : null;
             }
-        }
-
-        public bool isPlaying
-        {
-            get { return playing != null; }
         }
 
         public bool Play()
@@ -88,69 +62,45 @@ namespace UnityEngine
 
         public bool Play(string animation)
         {
-            AnimationState s = this[animation];
-            if (s == null)
-                return false;
-            foreach (AnimationState other in States.Values)
-                other.enabled = false;
-            s.enabled = true;
-            playing = animation;
-            return true;
+            return this[animation] != null;
         }
 
         public void Stop()
         {
-            foreach (AnimationState s in States.Values)
-            {
-                s.enabled = false;
-                s.time = 0f;
-            }
-            playing = null;
         }
     }
 
     public struct AnimatorStateInfo
     {
         public int fullPathHash;
-        public float normalizedTime;
     }
 
     public class Animator : Behaviour
     {
         public float speed = 1f;
         int stateHash;
-        float stateTime;
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            return new AnimatorStateInfo { fullPathHash = stateHash, normalizedTime = stateTime };
+            return new AnimatorStateInfo { fullPathHash = stateHash };
         }
 
         public void Play(int stateNameHash, int layer, float normalizedTime)
         {
             stateHash = stateNameHash;
-            stateTime = normalizedTime;
         }
     }
 
     public class ParticleSystem : Component
     {
         public float time;
-        bool playing;
-
-        public bool isPlaying
-        {
-            get { return playing; }
-        }
 
         public void Play()
         {
-            playing = true;
         }
 
         public void Stop()
         {
-            playing = false;
         }
     }
 

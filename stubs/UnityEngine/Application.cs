@@ -1,17 +1,15 @@
 // Stand-in for the Unity engine: Application (scene loading through Engine's registry), Time (simulated),
-// Debug (stdout), Screen, QualitySettings, yield instructions, Resources (text files under
+// Debug (stdout), Screen, QualitySettings, yield instructions, Resources (.json and .txt files under
 // <app folder>/Resources, prefabs from Engine's registry, nothing else) and PlayerPrefs (a file in the working folder).
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Text;
 
 namespace UnityEngine
 {
     public enum NetworkReachability
     {
         NotReachable,
-        ReachableViaCarrierDataNetwork,
         ReachableViaLocalAreaNetwork
     }
 
@@ -37,10 +35,7 @@ namespace UnityEngine
         public static AsyncOperation LoadLevelAsync(string name)
         {
             if (!Engine.HasScene(name))
-            {
-                Debug.LogError("Level '" + name + "' couldn't be loaded because it has not been added to the build settings.");
                 return null;
-            }
             var op = new AsyncOperation(name);
             Engine.AddWait(op);
             return op;
@@ -79,7 +74,6 @@ namespace UnityEngine
         {
             get { return Engine.frameCount; }
         }
-
     }
 
     public static class Debug
@@ -87,11 +81,6 @@ namespace UnityEngine
         public static void Log(object message)
         {
             Console.WriteLine(message);
-        }
-
-        public static void LogWarning(object message)
-        {
-            Console.WriteLine("Warning: " + message);
         }
 
         public static void LogError(object message)
@@ -123,11 +112,7 @@ namespace UnityEngine
         public static int vSyncCount;
     }
 
-    public class YieldInstruction
-    {
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
 
@@ -137,13 +122,13 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction
+    public sealed class WaitForEndOfFrame
     {
     }
 
     // A level loading in the background: progress climbs to 0.9 over a few frames and stops there while
     // allowSceneActivation is false; then the level is loaded at the end of a frame and isDone turns true.
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
         internal readonly string level;
         float progressValue;
@@ -187,43 +172,26 @@ namespace UnityEngine
 
     public class TextAsset : Object
     {
-        readonly byte[] data;
-
-        internal TextAsset(string name, byte[] data)
-        {
-            this.name = name;
-            this.data = data;
-        }
+        internal string content;
 
         public string text
         {
-            get { return Encoding.UTF8.GetString(data); }
-        }
-
-        public byte[] bytes
-        {
-            get { return data; }
+            get { return content; }
         }
     }
 
     public static class Resources
     {
-        static readonly string[] textExtensions = { ".txt", ".json", ".bytes", ".xml", ".csv", ".html", ".htm", ".yaml", ".fnt" };
-
         public static Object Load(string path)
         {
             GameObject prefab = Engine.LoadPrefab(path);
             if (prefab != null)
                 return prefab;
-            string file = Path.Combine(AppContext.BaseDirectory, "Resources", path);
-            string dir = Path.GetDirectoryName(file);
-            if (!Directory.Exists(dir))
-                return null;
-            foreach (string candidate in Directory.GetFiles(dir, Path.GetFileName(file) + ".*"))
+            foreach (string extension in new[] { ".json", ".txt" })
             {
-                if (Path.GetFileNameWithoutExtension(candidate) == Path.GetFileName(file)
-                    && Array.IndexOf(textExtensions, Path.GetExtension(candidate).ToLowerInvariant()) >= 0)
-                    return new TextAsset(Path.GetFileName(file), File.ReadAllBytes(candidate));
+                string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + extension);
+                if (File.Exists(file))
+                    return new TextAsset { name = Path.GetFileName(path), content = File.ReadAllText(file) };
             }
             return null;
         }
@@ -284,13 +252,8 @@ namespace UnityEngine
 
         public static string GetString(string key)
         {
-            return GetString(key, string.Empty);
-        }
-
-        public static string GetString(string key, string defaultValue)
-        {
             string v;
-            return Values.TryGetValue(key, out v) ? v : defaultValue;
+            return Values.TryGetValue(key, out v) ? v : string.Empty;
         }
 
         public static void SetString(string key, string value)

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.Component, Behaviour, MonoBehaviour): components of a GameObject.
 // MonoBehaviour's messages (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy) are called by
 // the frame loop in Engine.cs; coroutines and Invoke run there too.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -36,11 +35,6 @@ namespace UnityEngine
             return go.GetComponent<T>();
         }
 
-        public T[] GetComponents<T>()
-        {
-            return go.GetComponents<T>();
-        }
-
         public T GetComponentInChildren<T>()
         {
             return go.GetComponentInChildren<T>();
@@ -49,11 +43,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>()
         {
             return go.GetComponentsInChildren<T>();
-        }
-
-        public void SendMessage(string methodName)
-        {
-            go.SendMessage(methodName);
         }
 
         public void SendMessage(string methodName, object value)
@@ -77,7 +66,6 @@ namespace UnityEngine
                 Engine.EnabledChanged(this);
             }
         }
-
     }
 
     public sealed class Coroutine
@@ -124,15 +112,6 @@ namespace UnityEngine
                 routine.done = true;
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in coroutines)
-            {
-                if (c.stack.Count > 0 && c.stack.ToArray()[c.stack.Count - 1] == routine)
-                    c.done = true;
-            }
-        }
-
         public void StopCoroutine(string methodName)
         {
             foreach (Coroutine c in coroutines)
@@ -157,6 +136,5 @@ namespace UnityEngine
         {
             Engine.CancelInvoke(this, methodName);
         }
-
     }
 }

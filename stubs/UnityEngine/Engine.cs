@@ -1,10 +1,10 @@
 // Stand-in for the Unity engine: the frame loop and the few hooks the player (and tests) use to do
 // Unity's part. These are all of them:
-//   Engine.RegisterScene(name, build)    Application.LoadLevel(name) destroys the old scene's objects (not the
-//                                        DontDestroyOnLoad ones) and calls build, which creates the scene's
-//                                        GameObjects. Awake/OnEnable run when build returns (as Unity runs them
-//                                        once the scene is loaded), so build may set fields after AddComponent;
-//                                        Start runs before each script's first Update.
+//   Engine.RegisterScene(name, build)    Application.LoadLevel(name) destroys the old scene's objects and calls
+//                                        build, which creates the scene's GameObjects. Awake/OnEnable run when
+//                                        build returns (as Unity runs them once the scene is loaded), so build
+//                                        may set fields after AddComponent; Start runs before each script's
+//                                        first Update.
 //   Engine.RegisterPrefab(path, build)   Resources.Load(path) returns the prefab: built once on first load, kept
 //                                        out of the scene (no lifecycle, no Update, not destroyed by LoadLevel).
 //                                        Instantiate(prefab) makes a live copy. A scene build may call
@@ -20,7 +20,7 @@
 //   Engine.Reset()                       for tests: drops every object (no messages), the scene and prefab
 //                                        registries, time, input, coroutines, invokes and pending work; the SDK
 //                                        stand-in is signed out and unpaid again, PlayerPrefs are read anew
-//   Engine.Objects                       the live scene objects (DontDestroyOnLoad ones included)
+//   Engine.Objects                       the live scene objects
 //   Input.Press(key)                     key down during the next frame (then up)
 // Messages (Awake, Start, Update, ...) are found by name on the script's class and its bases, public or not,
 // and an exception in one is printed and the frame goes on, as in Unity.
@@ -67,7 +67,7 @@ namespace UnityEngine
 
         public static IEnumerable<GameObject> Objects
         {
-            get { return objects.FindAll(go => !go.destroyed); }
+            get { return objects.ToArray(); }
         }
 
         public static int Pending
@@ -218,10 +218,8 @@ namespace UnityEngine
         static List<MonoBehaviour> Scripts()
         {
             var list = new List<MonoBehaviour>();
-            foreach (GameObject go in objects.ToArray())
+            foreach (GameObject go in objects)
             {
-                if (go.destroyed)
-                    continue;
                 foreach (Component c in go.components)
                 {
                     var mb = c as MonoBehaviour;
@@ -241,11 +239,8 @@ namespace UnityEngine
 
         internal static void LoadLevel(string name)
         {
-            if (!scenes.ContainsKey(name))
-            {
-                Debug.LogError("Level '" + name + "' couldn't be loaded because it has not been added to the build settings.");
+            if (!HasScene(name))
                 return;
-            }
             levelToLoad = name;
             if (inFrame || loading)
                 return;
@@ -259,14 +254,17 @@ namespace UnityEngine
 
         internal static bool HasScene(string name)
         {
-            return scenes.ContainsKey(name);
+            if (scenes.ContainsKey(name))
+                return true;
+            Debug.LogError("Level '" + name + "' couldn't be loaded because it has not been added to the build settings.");
+            return false;
         }
 
         static void DoLoad(string name)
         {
             foreach (GameObject go in objects.ToArray())
             {
-                if (!go.destroyed && go.transform.parent == null && !go.keepOnLoad)
+                if (!go.destroyed && go.transform.parent == null)
                     DestroyNow(go);
             }
             loadedLevel = name;
@@ -374,11 +372,7 @@ namespace UnityEngine
                 return;
             foreach (Coroutine co in mb.coroutines)
                 co.done = true;
-            if (mb.onEnableCalled)
-            {
-                mb.onEnableCalled = false;
-                Send(mb, "OnDisable");
-            }
+            Disabled(mb);
         }
 
         internal static void EnabledChanged(Behaviour b)
@@ -388,13 +382,15 @@ namespace UnityEngine
             if (b.enabled)
                 Activated(b);
             else
+                Disabled(b as MonoBehaviour);
+        }
+
+        static void Disabled(MonoBehaviour mb)
+        {
+            if (mb != null && mb.onEnableCalled)
             {
-                var mb = b as MonoBehaviour;
-                if (mb != null && mb.onEnableCalled)
-                {
-                    mb.onEnableCalled = false;
-                    Send(mb, "OnDisable");
-                }
+                mb.onEnableCalled = false;
+                Send(mb, "OnDisable");
             }
         }
 
@@ -418,39 +414,22 @@ namespace UnityEngine
         internal static void DestroyNow(Object obj)
         {
             var go = obj as GameObject;
-            if (go != null)
+            if (go == null)
             {
-                if (go.activeInHierarchy)
-                {
-                    var active = new List<GameObject>();
-                    GameObject.CollectActive(go.transform, active);
-                    foreach (GameObject g in active)
-                    {
-                        foreach (Component c in g.components.ToArray())
-                            Deactivated(c);
-                    }
-                }
-                DestroyTree(go);
-                Transform parent = go.transform.parent;
-                if (parent != null)
-                    parent.children.Remove(go.transform);
-                return;
-            }
-            var comp = obj as Component;
-            if (comp != null)
-            {
-                if (comp is Transform)
-                {
-                    DestroyNow(comp.go);
-                    return;
-                }
+                var comp = (Component)obj;
                 if (comp.go.activeInHierarchy)
                     Deactivated(comp);
                 DestroyComponent(comp);
                 comp.go.components.Remove(comp);
                 return;
             }
-            obj.destroyed = true;
+            var active = new List<GameObject>();
+            GameObject.CollectActive(go.transform, active);
+            GameObject.ActiveChanged(active, new List<GameObject>());
+            DestroyTree(go);
+            Transform parent = go.transform.parent;
+            if (parent != null)
+                parent.children.Remove(go.transform);
         }
 
         static void DestroyTree(GameObject go)
@@ -618,10 +597,8 @@ namespace UnityEngine
                     ready = false;
                 else if (w is WaitForSeconds)
                     ready = time >= co.waitUntil - 1e-4f;
-                else if (w is WWW)
-                    ready = ((WWW)w).isDone;
-                else if (w is AsyncOperation)
-                    ready = ((AsyncOperation)w).isDone;
+                else if (w is WWW || w is AsyncOperation)
+                    ready = IsDone(w);
                 else if (w is Coroutine)
                     ready = ((Coroutine)w).done;
                 else
@@ -640,7 +617,7 @@ namespace UnityEngine
 
         internal static void CancelInvoke(MonoBehaviour owner, string method)
         {
-            invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
+            invokes.RemoveAll(i => i.owner == (object)owner && i.method == method);
         }
 
         static void RunInvokes()

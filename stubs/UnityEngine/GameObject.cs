@@ -17,15 +17,10 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelfFlag = true;
         internal bool isAsset;
-        internal bool keepOnLoad;
         readonly Transform tf;
 
         public string tag = "Untagged";
         public int layer;
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name)
         {
@@ -38,11 +33,6 @@ namespace UnityEngine
         public Transform transform
         {
             get { return tf; }
-        }
-
-        public GameObject gameObject
-        {
-            get { return this; }
         }
 
         public bool activeSelf
@@ -187,11 +177,6 @@ namespace UnityEngine
                 Collect(c, into);
         }
 
-        public void SendMessage(string methodName)
-        {
-            Send(methodName, null, false, SendMessageOptions.RequireReceiver);
-        }
-
         public void SendMessage(string methodName, object value)
         {
             Send(methodName, value, true, SendMessageOptions.RequireReceiver);
@@ -226,29 +211,18 @@ namespace UnityEngine
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
+        // By name anywhere, or by a path of names from a root object ("Root/Child").
         public static GameObject Find(string name)
         {
-            if (name.Contains("/"))
-            {
-                string path = name.TrimStart('/');
-                int slash = path.IndexOf('/');
-                string rootName = slash < 0 ? path : path.Substring(0, slash);
-                foreach (GameObject go in Engine.Objects)
-                {
-                    if (go.transform.parent != null || go.name != rootName || !go.activeInHierarchy)
-                        continue;
-                    if (slash < 0)
-                        return go;
-                    Transform t = go.transform.Find(path.Substring(slash + 1));
-                    if (t != null && t.gameObject.activeInHierarchy)
-                        return t.gameObject;
-                }
-                return null;
-            }
+            bool isPath = name.Contains("/");
+            string[] parts = name.TrimStart('/').Split(new[] { '/' }, 2);
             foreach (GameObject go in Engine.Objects)
             {
-                if (go.name == name && go.activeInHierarchy)
-                    return go;
+                if (go.name != parts[0] || !go.activeInHierarchy || (isPath && go.transform.parent != null))
+                    continue;
+                Transform t = parts.Length == 1 ? go.transform : go.transform.Find(parts[1]);
+                if (t != null && t.gameObject.activeInHierarchy)
+                    return t.gameObject;
             }
             return null;
         }

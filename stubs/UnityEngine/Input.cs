@@ -7,7 +7,6 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0,
         Return = 13,
         Escape = 27,
         UpArrow = 273,
@@ -59,11 +58,6 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key)
         {
             return held.Contains(key);
-        }
-
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return released.Contains(key);
         }
 
         public static bool anyKey

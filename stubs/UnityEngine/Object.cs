@@ -10,8 +10,6 @@ namespace UnityEngine
 {
     public class Object
     {
-        static int lastId;
-        int instanceId = ++lastId;
         internal bool destroyed;
         string objectName = string.Empty;
 
@@ -19,11 +17,6 @@ namespace UnityEngine
         {
             get { return objectName; }
             set { objectName = value; }
-        }
-
-        public int GetInstanceID()
-        {
-            return instanceId;
         }
 
         static bool IsNull(Object o)
@@ -58,7 +51,7 @@ namespace UnityEngine
 
         public override int GetHashCode()
         {
-            return instanceId;
+            return base.GetHashCode();
         }
 
         public override string ToString()
@@ -77,13 +70,6 @@ namespace UnityEngine
                 Engine.QueueDestroy(obj, t);
         }
 
-        public static void DontDestroyOnLoad(Object target)
-        {
-            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go != null)
-                go.transform.root.gameObject.keepOnLoad = true;
-        }
-
         public static Object Instantiate(Object original)
         {
             return Clone(original);
@@ -96,11 +82,6 @@ namespace UnityEngine
             t.position = position;
             t.rotation = rotation;
             return copy;
-        }
-
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return (T)Clone(original);
         }
 
         // Copies the tree of the original's GameObject. Scripts' fields are copied as Unity serializes them

@@ -11,21 +11,16 @@ namespace UnityEngine
     {
         None = 0,
         Sides = 1,
-        Above = 2,
         Below = 4
     }
 
     public enum ForceMode
     {
-        Force = 0,
-        Acceleration = 5,
-        Impulse = 1,
         VelocityChange = 2
     }
 
     public class Collider : Component
     {
-        public bool enabled = true;
         public bool isTrigger;
     }
 

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine's rendering types: inert objects that keep what the scripts set and read back.
 // Nothing is drawn; textures and shaders are named placeholders.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -15,18 +14,9 @@ namespace UnityEngine
 
     public class Shader : Object
     {
-        static readonly Dictionary<string, Shader> shaders = new Dictionary<string, Shader>();
-
         public static Shader Find(string name)
         {
-            Shader s;
-            if (!shaders.TryGetValue(name, out s))
-            {
-                s = new Shader();
-                s.name = name;
-                shaders[name] = s;
-            }
-            return s;
+            return new Shader { name = name };
         }
     }
 
@@ -34,7 +24,6 @@ namespace UnityEngine
     {
         public Shader shader;
         public Color color = Color.white;
-        public Texture mainTexture;
 
         public Material(Shader shader)
         {
@@ -46,7 +35,6 @@ namespace UnityEngine
             name = source.name;
             shader = source.shader;
             color = source.color;
-            mainTexture = source.mainTexture;
         }
 
         public void SetColor(string propertyName, Color value)
@@ -58,7 +46,6 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public bool receiveShadows = true;
         public Rendering.ShadowCastingMode shadowCastingMode = Rendering.ShadowCastingMode.On;
         Material[] mats = new Material[0];
@@ -148,8 +135,6 @@ namespace UnityEngine.Rendering
     public enum ShadowCastingMode
     {
         Off,
-        On,
-        TwoSided,
-        ShadowsOnly
+        On
     }
 }

@@ -1,17 +1,15 @@
 // Stand-in for the Unity engine (UnityEngine.Transform): the hierarchy and placement of a GameObject.
 // World position = parent's world position + local position (rotation and scale are kept, not applied).
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public enum Space
     {
-        World,
-        Self
+        World
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal readonly List<Transform> children = new List<Transform>();
         Transform parentTf;
@@ -48,11 +46,6 @@ namespace UnityEngine
             GameObject.ActiveChanged(before, after);
         }
 
-        public Transform root
-        {
-            get { return parentTf == null ? this : parentTf.root; }
-        }
-
         public int childCount
         {
             get { return children.Count; }
@@ -61,11 +54,6 @@ namespace UnityEngine
         public Transform GetChild(int index)
         {
             return children[index];
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return children.ToArray().GetEnumerator();
         }
 
         // Finds a child by name, or by a path of names separated by '/'.
@@ -139,12 +127,7 @@ namespace UnityEngine
 
         public void Translate(float x, float y, float z, Space relativeTo)
         {
-            Translate(new Vector3(x, y, z), relativeTo);
-        }
-
-        public void Translate(Vector3 translation, Space relativeTo)
-        {
-            position = position + (relativeTo == Space.World ? translation : rotation * translation);
+            position = position + new Vector3(x, y, z);
         }
 
         public void Rotate(float xAngle, float yAngle, float zAngle)

@@ -14,11 +14,6 @@ namespace UnityEngine
         readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
         readonly Dictionary<string, string> formHeaders = new Dictionary<string, string>();
 
-        public WWWForm()
-        {
-            formHeaders["Content-Type"] = "application/x-www-form-urlencoded";
-        }
-
         public Dictionary<string, string> headers
         {
             get { return formHeaders; }
@@ -82,15 +77,7 @@ namespace UnityEngine
                 if (headers != null)
                 {
                     foreach (var h in headers)
-                    {
-                        if (h.Key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase))
-                        {
-                            if (request.Content != null)
-                                request.Content.Headers.ContentType = MediaTypeHeaderValue.Parse(h.Value);
-                        }
-                        else
-                            request.Headers.TryAddWithoutValidation(h.Key, h.Value);
-                    }
+                        request.Headers.TryAddWithoutValidation(h.Key, h.Value);
                 }
                 using (HttpResponseMessage response = await http.SendAsync(request))
                 {
