@@ -120,7 +120,7 @@ public class DataHolder
 
 	public static DTOCarItem getCarByNo(int carNo)
 	{
-		if (userDetailInfo == null || userDetailInfo.CarList == null)
+		if (userDetailInfo == null)
 		{
 			return null;
 		}
@@ -129,7 +129,7 @@ public class DataHolder
 
 	public static DTOHeroItem getRoleByNo(int heroNo)
 	{
-		if (userDetailInfo == null || userDetailInfo.HeroList == null)
+		if (userDetailInfo == null)
 		{
 			return null;
 		}
@@ -174,25 +174,9 @@ public class DataHolder
 	/// </summary>
 	public static void UpdateCarItem(DTOCarItem car)
 	{
-		if (car == null)
-		{
-			return;
-		}
 		if (userDetailInfo != null)
 		{
-			if (userDetailInfo.CarList == null)
-			{
-				userDetailInfo.CarList = new List<DTOCarItem>();
-			}
-			int idx = userDetailInfo.CarList.FindIndex(c => c.CarNo == car.CarNo);
-			if (idx >= 0)
-			{
-				userDetailInfo.CarList[idx] = car;
-			}
-			else
-			{
-				userDetailInfo.CarList.Add(car);
-			}
+			Put(userDetailInfo.CarList, car, c => c.CarNo == car.CarNo);
 		}
 		if (userBasicInfo != null && userBasicInfo.RoleInfo.OnCarNo == car.CarNo)
 		{
@@ -202,29 +186,27 @@ public class DataHolder
 
 	public static void UpdateHeroItem(DTOHeroItem hero)
 	{
-		if (hero == null)
-		{
-			return;
-		}
 		if (userDetailInfo != null)
 		{
-			if (userDetailInfo.HeroList == null)
-			{
-				userDetailInfo.HeroList = new List<DTOHeroItem>();
-			}
-			int idx = userDetailInfo.HeroList.FindIndex(h => h.HeroNo == hero.HeroNo);
-			if (idx >= 0)
-			{
-				userDetailInfo.HeroList[idx] = hero;
-			}
-			else
-			{
-				userDetailInfo.HeroList.Add(hero);
-			}
+			Put(userDetailInfo.HeroList, hero, h => h.HeroNo == hero.HeroNo);
 		}
 		if (userBasicInfo != null && userBasicInfo.RoleInfo.OnHeroNo == hero.HeroNo)
 		{
 			userBasicInfo.HeroInfo = hero;
+		}
+	}
+
+	// 替换列表中的同一项, 没有则添加
+	private static void Put<T>(List<T> list, T item, Predicate<T> same)
+	{
+		int idx = list.FindIndex(same);
+		if (idx >= 0)
+		{
+			list[idx] = item;
+		}
+		else
+		{
+			list.Add(item);
 		}
 	}
 

@@ -35,10 +35,6 @@ public class Utils
 	public static string CreateRandomName(string prefix)
 	{
 		DTOStaticRoleName names = StaticCache.Instance.RoleNames;
-		if (names == null)
-		{
-			return prefix;
-		}
 		return prefix + RandomUtil.PickOne(names.FirstNameList) + RandomUtil.PickOne(names.LastNameList);
 	}
 
@@ -47,17 +43,8 @@ public class Utils
 	/// </summary>
 	public static List<T> getDataByPage<T>(int page, List<T> list, int pageSize)
 	{
-		List<T> result = new List<T>();
-		if (list == null)
-		{
-			return result;
-		}
 		int start = (page - 1) * pageSize;
-		for (int i = Mathf.Max(start, 0); i < start + pageSize && i < list.Count; i++)
-		{
-			result.Add(list[i]);
-		}
-		return result;
+		return list.GetRange(start, Mathf.Min(pageSize, list.Count - start));
 	}
 
 	/// <summary>

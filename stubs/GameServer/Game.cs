@@ -10,7 +10,7 @@ namespace GameServer
 {
     internal class Account
     {
-        public string Uid, Auth, Token, Sid;
+        public string Auth, Token, Sid;
         public Role Role;
     }
 
@@ -48,22 +48,13 @@ namespace GameServer
             _misc = misc;
         }
 
-        public byte[] Handle(bool openApi, Dictionary<string, string> form, string auth)
+        public byte[] Handle(Dictionary<string, string> form, string auth)
         {
-            string action = Arg(form, "action");
-            if (openApi != (action == "plat.login")) // open.do signs in, game.do does the rest
-            {
-                return DTOUtil.ToBytes(DTOUtil.CreateCode(EnumMessageCode.BaseInvalidArgs));
-            }
-            if (openApi)
-            {
-                return DTOUtil.ToBytes(Login(form));
-            }
-
             Account acc;
             _byAuth.TryGetValue(auth, out acc);
-            switch (action)
+            switch (Arg(form, "action"))
             {
+                case "plat.login": return DTOUtil.ToBytes(Login(form));
                 case "game.roleinit2": return DTOUtil.ToBytes(acc == null ? Fail<Z01_DTOLogin>(EnumMessageCode.BaseMissUser) : RoleInit(acc, form));
                 case "role.info": return Reply<DTORoleInfo>(acc, RoleInfo);
                 case "role.detail": return Reply<DTORoleDetail>(acc, r => Ok(Detail(r, r.Heros, r.Cars)));
@@ -76,13 +67,13 @@ namespace GameServer
                 case "race.ranklist": return Reply<DTORankList>(acc, r => RankList(r, form));
                 case "race.start": return Reply<DTOScoreRaceStart>(acc, r => Ok(new DTOScoreRaceStart { RaceId = NewRace(r, 0) }));
                 case "race.end": return Reply<DTOScoreRaceEnd>(acc, r => RaceEnd(r, form));
-                case "race.refuel": return Reply<DTOAssetList>(acc, r => RacePay(r, form, false, RefuelDiamond));
-                case "race.addgas": return Reply<DTOAssetList>(acc, r => RacePay(r, form, false, AddGasDiamond));
+                case "race.refuel": return Reply<DTOAssetList>(acc, r => RacePay(r, form, RefuelDiamond));
+                case "race.addgas": return Reply<DTOAssetList>(acc, r => RacePay(r, form, AddGasDiamond));
                 case "mission.role": return Reply<DTOMissionRole>(acc, r => Ok(MissionRole(r)));
                 case "mission.open": return Reply<DTOMissionRole>(acc, r => MissionOpen(r, form));
                 case "mission.start": return Reply<DTOMissionRaceStart>(acc, r => MissionStart(r, form));
                 case "mission.end": return Reply<DTOMissionRaceEnd>(acc, r => MissionEnd(r, form));
-                case "mission.defer": return Reply<DTOAssetList>(acc, r => RacePay(r, form, true, DeferDiamond));
+                case "mission.defer": return Reply<DTOAssetList>(acc, r => RacePay(r, form, DeferDiamond));
                 default: return DTOUtil.ToBytes(DTOUtil.CreateCode(EnumMessageCode.BaseInvalidArgs));
             }
         }
@@ -98,7 +89,7 @@ namespace GameServer
             Account acc;
             if (!_byUid.TryGetValue(uid, out acc))
             {
-                acc = _byUid[uid] = new Account { Uid = uid };
+                acc = _byUid[uid] = new Account();
             }
             if (acc.Auth != null)
             {
@@ -184,144 +175,81 @@ namespace GameServer
 
         private DTORig<DTORoleDetail> Hire(Role r, Dictionary<string, string> form)
         {
-            int option = IntArg(form, "option"), tgtNo = IntArg(form, "tgtNo");
-            if (option == 1)
+            int tgtNo = IntArg(form, "tgtNo");
+            switch (IntArg(form, "option"))
             {
-                var hero = _misc.HeroList.Find(h => h.HeroNo == tgtNo);
-                if (hero == null)
-                {
-                    return Fail<DTORoleDetail>(EnumMessageCode.HeroMissConfig);
-                }
-                if (r.Heros.Exists(h => h.HeroNo == tgtNo))
-                {
-                    return Fail<DTORoleDetail>(EnumMessageCode.HeroExists);
-                }
-                var code = Pay(r, hero.AssetList);
-                if (code != EnumMessageCode.Success)
-                {
-                    return Fail<DTORoleDetail>(code);
-                }
-                var item = NewHero(tgtNo);
-                r.Heros.Add(item);
-                return Ok(Detail(r, One(item), null));
+                case 1:
+                    var hero = _misc.HeroList.Find(h => h.HeroNo == tgtNo);
+                    if (hero == null || r.Heros.Exists(h => h.HeroNo == tgtNo))
+                    {
+                        return Fail<DTORoleDetail>(hero == null ? EnumMessageCode.HeroMissConfig : EnumMessageCode.HeroExists);
+                    }
+                    return Buy(r, hero.AssetList, () => Detail(r, Added(r.Heros, NewHero(tgtNo)), null));
+                case 2:
+                    var car = _misc.CarList.Find(c => c.CarNo == tgtNo);
+                    if (car == null || r.Cars.Exists(c => c.CarNo == tgtNo))
+                    {
+                        return Fail<DTORoleDetail>(car == null ? EnumMessageCode.CarMissConfig : EnumMessageCode.CarExists);
+                    }
+                    return Buy(r, car.AssetList, () => Detail(r, null, Added(r.Cars, NewCar(tgtNo))));
+                default:
+                    return Fail<DTORoleDetail>(EnumMessageCode.BaseInvalidArgs);
             }
-            if (option == 2)
-            {
-                var car = _misc.CarList.Find(c => c.CarNo == tgtNo);
-                if (car == null)
-                {
-                    return Fail<DTORoleDetail>(EnumMessageCode.CarMissConfig);
-                }
-                if (r.Cars.Exists(c => c.CarNo == tgtNo))
-                {
-                    return Fail<DTORoleDetail>(EnumMessageCode.CarExists);
-                }
-                var code = Pay(r, car.AssetList);
-                if (code != EnumMessageCode.Success)
-                {
-                    return Fail<DTORoleDetail>(code);
-                }
-                var item = NewCar(tgtNo);
-                r.Cars.Add(item);
-                return Ok(Detail(r, null, One(item)));
-            }
-            return Fail<DTORoleDetail>(EnumMessageCode.BaseInvalidArgs);
         }
 
         private DTORig<DTORoleDetail> Grow(Role r, Dictionary<string, string> form)
         {
-            int option = IntArg(form, "option"), propNo = IntArg(form, "propNo");
+            int propNo = IntArg(form, "propNo");
             Guid tgtId = GuidArg(form, "tgtId");
-            if (option == 1)
+            switch (IntArg(form, "option"))
             {
-                var hero = r.Heros.Find(h => h.HeroId == tgtId);
-                if (hero == null)
-                {
-                    return Fail<DTORoleDetail>(EnumMessageCode.BaseMissHero);
-                }
-                var conf = _misc.HeroList.Find(h => h.HeroNo == hero.HeroNo);
-                if (conf != null && hero.HeroLv >= conf.MaxLv)
-                {
-                    return Fail<DTORoleDetail>(EnumMessageCode.HeroGrowOverLevel);
-                }
-                var level = _misc.HeroLevelList.Find(l => l.HeroLevel == hero.HeroLv + 1);
-                if (conf == null || level == null)
-                {
-                    return Fail<DTORoleDetail>(EnumMessageCode.HeroGrowMissConfig);
-                }
-                var code = Pay(r, level.AssetList);
-                if (code != EnumMessageCode.Success)
-                {
-                    return Fail<DTORoleDetail>(code);
-                }
-                hero.HeroLv++;
-                return Ok(Detail(r, One(hero), null));
+                case 1:
+                    return WithHero(r, tgtId, hero =>
+                    {
+                        bool full = hero.HeroLv >= _misc.HeroList.Find(h => h.HeroNo == hero.HeroNo).MaxLv;
+                        var level = _misc.HeroLevelList.Find(l => l.HeroLevel == hero.HeroLv + 1);
+                        if (full || level == null)
+                        {
+                            return Fail<DTORoleDetail>(full ? EnumMessageCode.HeroGrowOverLevel : EnumMessageCode.HeroGrowMissConfig);
+                        }
+                        return Buy(r, level.AssetList, () => { hero.HeroLv++; return Detail(r, One(hero), null); });
+                    });
+                case 2:
+                    return WithCar(r, tgtId, car =>
+                    {
+                        // 1 acceleration, 2 top speed, 3 distance per tank: full when raw + lv * plus reaches max (CreateCarUI's bars)
+                        var conf = _misc.CarList.Find(c => c.CarNo == car.CarNo);
+                        int lv = propNo == 1 ? car.AccSpeedLv : propNo == 2 ? car.MaxSpeedLv : car.MaxDistanceLv;
+                        bool full = propNo == 1 ? conf.AccSpeedRaw + lv * conf.AccSpeedPlus >= conf.AccSpeddMax
+                            : propNo == 2 ? conf.MaxSpeedRaw + lv * conf.MaxSpeedPlus >= conf.MaxSpeedMax
+                            : conf.MaxDistanceRaw + lv * conf.MaxDistancePlus >= conf.MaxDistanceMax;
+                        var level = _misc.CarLevelList.Find(l => l.CarLevel == lv + 1);
+                        if (full || level == null)
+                        {
+                            return Fail<DTORoleDetail>(full ? EnumMessageCode.CarGrowOverLevel : EnumMessageCode.CarGrowMissConfig);
+                        }
+                        return Buy(r, level.AssetList, () =>
+                        {
+                            if (propNo == 1) car.AccSpeedLv++;
+                            else if (propNo == 2) car.MaxSpeedLv++;
+                            else car.MaxDistanceLv++;
+                            return Detail(r, null, One(car));
+                        });
+                    });
+                default:
+                    return Fail<DTORoleDetail>(EnumMessageCode.BaseInvalidArgs);
             }
-            if (option == 2)
-            {
-                var car = r.Cars.Find(c => c.CarId == tgtId);
-                if (car == null)
-                {
-                    return Fail<DTORoleDetail>(EnumMessageCode.BaseMissCar);
-                }
-                var conf = _misc.CarList.Find(c => c.CarNo == car.CarNo);
-                if (conf == null || propNo < 1 || propNo > 3)
-                {
-                    return Fail<DTORoleDetail>(conf == null ? EnumMessageCode.CarMissConfig : EnumMessageCode.BaseInvalidArgs);
-                }
-                // 1 acceleration, 2 top speed, 3 distance per tank: full when raw + lv * plus reaches max (CreateCarUI's bars)
-                int lv = propNo == 1 ? car.AccSpeedLv : propNo == 2 ? car.MaxSpeedLv : car.MaxDistanceLv;
-                double now = propNo == 1 ? conf.AccSpeedRaw + lv * conf.AccSpeedPlus
-                    : propNo == 2 ? conf.MaxSpeedRaw + lv * conf.MaxSpeedPlus
-                    : conf.MaxDistanceRaw + lv * conf.MaxDistancePlus;
-                double max = propNo == 1 ? conf.AccSpeddMax : propNo == 2 ? conf.MaxSpeedMax : conf.MaxDistanceMax;
-                if (now >= max)
-                {
-                    return Fail<DTORoleDetail>(EnumMessageCode.CarGrowOverLevel);
-                }
-                var level = _misc.CarLevelList.Find(l => l.CarLevel == lv + 1);
-                if (level == null)
-                {
-                    return Fail<DTORoleDetail>(EnumMessageCode.CarGrowMissConfig);
-                }
-                var code = Pay(r, level.AssetList);
-                if (code != EnumMessageCode.Success)
-                {
-                    return Fail<DTORoleDetail>(code);
-                }
-                if (propNo == 1) car.AccSpeedLv++;
-                else if (propNo == 2) car.MaxSpeedLv++;
-                else car.MaxDistanceLv++;
-                return Ok(Detail(r, null, One(car)));
-            }
-            return Fail<DTORoleDetail>(EnumMessageCode.BaseInvalidArgs);
         }
 
-        private DTORig<DTORoleDetail> SetOn(Role r, Dictionary<string, string> form)
+        private static DTORig<DTORoleDetail> SetOn(Role r, Dictionary<string, string> form)
         {
-            int option = IntArg(form, "option");
             Guid tgtId = GuidArg(form, "tgtId");
-            if (option == 1)
+            switch (IntArg(form, "option"))
             {
-                var hero = r.Heros.Find(h => h.HeroId == tgtId);
-                if (hero == null)
-                {
-                    return Fail<DTORoleDetail>(EnumMessageCode.BaseMissHero);
-                }
-                r.OnHeroNo = hero.HeroNo;
-                return Ok(Detail(r, One(hero), null));
+                case 1: return WithHero(r, tgtId, hero => { r.OnHeroNo = hero.HeroNo; return Ok(Detail(r, One(hero), null)); });
+                case 2: return WithCar(r, tgtId, car => { r.OnCarNo = car.CarNo; return Ok(Detail(r, null, One(car))); });
+                default: return Fail<DTORoleDetail>(EnumMessageCode.BaseInvalidArgs);
             }
-            if (option == 2)
-            {
-                var car = r.Cars.Find(c => c.CarId == tgtId);
-                if (car == null)
-                {
-                    return Fail<DTORoleDetail>(EnumMessageCode.BaseMissCar);
-                }
-                r.OnCarNo = car.CarNo;
-                return Ok(Detail(r, null, One(car)));
-            }
-            return Fail<DTORoleDetail>(EnumMessageCode.BaseInvalidArgs);
         }
         #endregion
 
@@ -333,35 +261,15 @@ namespace GameServer
             return (Math.Max(missing, 0) + HPPerDiamond - 1) / HPPerDiamond;
         }
 
-        private DTORig<DTOAssetList> HPPrice(Role r, Dictionary<string, string> form)
+        private static DTORig<DTOAssetList> HPPrice(Role r, Dictionary<string, string> form)
         {
-            var car = r.Cars.Find(c => c.CarId == GuidArg(form, "carId"));
-            if (car == null)
-            {
-                return Fail<DTOAssetList>(EnumMessageCode.BaseMissCar);
-            }
-            return Ok(new DTOAssetList { AssetList = One(Asset((int)EnumAssetType.Diamond, FixPrice(car))) });
+            return WithCar(r, GuidArg(form, "carId"), car => Ok(new DTOAssetList { AssetList = One(Asset((int)EnumAssetType.Diamond, FixPrice(car))) }));
         }
 
-        private DTORig<DTORoleDetail> HPFix(Role r, Dictionary<string, string> form)
+        private static DTORig<DTORoleDetail> HPFix(Role r, Dictionary<string, string> form)
         {
-            var car = r.Cars.Find(c => c.CarId == GuidArg(form, "carId"));
-            if (car == null)
-            {
-                return Fail<DTORoleDetail>(EnumMessageCode.BaseMissCar);
-            }
-            int price = FixPrice(car);
-            if (price <= 0)
-            {
-                return Fail<DTORoleDetail>(EnumMessageCode.CarFullHP);
-            }
-            var code = Pay(r, One(new StaticAssetItem { AssetType = (int)EnumAssetType.Diamond, Value = price }));
-            if (code != EnumMessageCode.Success)
-            {
-                return Fail<DTORoleDetail>(code);
-            }
-            SetHP(car, 100);
-            return Ok(Detail(r, null, One(car)));
+            return WithCar(r, GuidArg(form, "carId"), car => FixPrice(car) <= 0 ? Fail<DTORoleDetail>(EnumMessageCode.CarFullHP)
+                : Buy(r, Diamonds(FixPrice(car)), () => { SetHP(car, 100); return Detail(r, null, One(car)); }));
         }
 
         private static void SetHP(DTOCarItem car, int hp)
@@ -393,25 +301,17 @@ namespace GameServer
             return id;
         }
 
-        // the open race the request names: a mission race when mission is set, a score race when not, either when null
-        private bool TakeRace(Role r, Dictionary<string, string> form, bool? mission, bool end, out int stageId)
+        // the open race the request names and its stage (0 for a score race); an end closes it
+        private static bool OpenRace(Role r, Dictionary<string, string> form, bool end, out int stageId)
         {
             Guid id = GuidArg(form, "raceid");
-            if (!r.Races.TryGetValue(id, out stageId) || (mission != null && mission.Value != stageId > 0))
-            {
-                return false;
-            }
-            if (end)
-            {
-                r.Races.Remove(id);
-            }
-            return true;
+            return end ? r.Races.Remove(id, out stageId) : r.Races.TryGetValue(id, out stageId);
         }
 
         private DTORig<DTOScoreRaceEnd> RaceEnd(Role r, Dictionary<string, string> form)
         {
             int stageId;
-            if (!TakeRace(r, form, false, true, out stageId))
+            if (!OpenRace(r, form, true, out stageId))
             {
                 return Fail<DTOScoreRaceEnd>(EnumMessageCode.BaseMissRace);
             }
@@ -421,20 +321,15 @@ namespace GameServer
             return Ok(new DTOScoreRaceEnd { AssetList = AssetList(r), CarInfo = car });
         }
 
-        // refuel, add gas (any open race) and defer (a mission race) cost diamonds
-        private DTORig<DTOAssetList> RacePay(Role r, Dictionary<string, string> form, bool mission, int diamond)
+        // refuel, add gas and defer cost diamonds during an open race
+        private static DTORig<DTOAssetList> RacePay(Role r, Dictionary<string, string> form, int diamond)
         {
             int stageId;
-            if (!TakeRace(r, form, mission ? true : (bool?)null, false, out stageId))
+            if (!OpenRace(r, form, false, out stageId))
             {
                 return Fail<DTOAssetList>(EnumMessageCode.BaseMissRace);
             }
-            var code = Pay(r, One(new StaticAssetItem { AssetType = (int)EnumAssetType.Diamond, Value = diamond }));
-            if (code != EnumMessageCode.Success)
-            {
-                return Fail<DTOAssetList>(code);
-            }
-            return Ok(new DTOAssetList { AssetList = AssetList(r) });
+            return Buy(r, Diamonds(diamond), () => new DTOAssetList { AssetList = AssetList(r) });
         }
 
         private DTOCarItem Wear(Role r)
@@ -536,7 +431,7 @@ namespace GameServer
         private DTORig<DTOMissionRaceEnd> MissionEnd(Role r, Dictionary<string, string> form)
         {
             int stageId;
-            if (!TakeRace(r, form, true, true, out stageId))
+            if (!OpenRace(r, form, true, out stageId))
             {
                 return Fail<DTOMissionRaceEnd>(EnumMessageCode.BaseMissRace);
             }
@@ -578,28 +473,28 @@ namespace GameServer
             return DTOUtil.CreateDTO<T>(code, null);
         }
 
-        // 7 / 8 when diamonds / coins lack; nothing is taken then
-        private static EnumMessageCode Pay(Role r, List<StaticAssetItem> cost)
+        // takes the cost, then answers what done makes; 7 / 8 when diamonds / coins lack, and nothing is taken then
+        private static DTORig<T> Buy<T>(Role r, List<StaticAssetItem> cost, Func<T> done) where T : DTOBase
         {
-            if (cost == null)
-            {
-                return EnumMessageCode.Success;
-            }
             foreach (var a in cost)
             {
                 int have;
                 r.Assets.TryGetValue(a.AssetType, out have);
                 if (have < a.Value)
                 {
-                    return a.AssetType == (int)EnumAssetType.Diamond ? EnumMessageCode.BaseLackofDiamond
-                        : a.AssetType == (int)EnumAssetType.Coin ? EnumMessageCode.BaseLackofCoin : EnumMessageCode.BaseLackofFund;
+                    return Fail<T>(a.AssetType == (int)EnumAssetType.Diamond ? EnumMessageCode.BaseLackofDiamond : EnumMessageCode.BaseLackofCoin);
                 }
             }
             foreach (var a in cost)
             {
                 r.Assets[a.AssetType] -= a.Value;
             }
-            return EnumMessageCode.Success;
+            return Ok(done());
+        }
+
+        private static List<StaticAssetItem> Diamonds(int value)
+        {
+            return One(new StaticAssetItem { AssetType = (int)EnumAssetType.Diamond, Value = value });
         }
 
         private static void AddAsset(Role r, int type, int value)
@@ -607,6 +502,19 @@ namespace GameServer
             int have;
             r.Assets.TryGetValue(type, out have);
             r.Assets[type] = have + value;
+        }
+
+        // the role's hero / car the request names, else BaseMissHero / BaseMissCar
+        private static DTORig<T> WithHero<T>(Role r, Guid heroId, Func<DTOHeroItem, DTORig<T>> then) where T : DTOBase
+        {
+            var hero = r.Heros.Find(h => h.HeroId == heroId);
+            return hero == null ? Fail<T>(EnumMessageCode.BaseMissHero) : then(hero);
+        }
+
+        private static DTORig<T> WithCar<T>(Role r, Guid carId, Func<DTOCarItem, DTORig<T>> then) where T : DTOBase
+        {
+            var car = r.Cars.Find(c => c.CarId == carId);
+            return car == null ? Fail<T>(EnumMessageCode.BaseMissCar) : then(car);
         }
 
         private static DTOAssetItem Asset(int type, int value)
@@ -644,6 +552,12 @@ namespace GameServer
         private static List<T> One<T>(T item)
         {
             return new List<T> { item };
+        }
+
+        private static List<T> Added<T>(List<T> list, T item)
+        {
+            list.Add(item);
+            return One(item);
         }
 
         private static string Arg(Dictionary<string, string> form, string key)

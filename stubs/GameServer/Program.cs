@@ -29,27 +29,14 @@ namespace GameServer
             while (true)
             {
                 var ctx = listener.GetContext();
-                byte[] answer = null;
-                string path = ctx.Request.Url.AbsolutePath;
-                if (ctx.Request.HttpMethod == "POST" && (path == "/game.do" || path == "/open.do"))
-                {
-                    var body = new MemoryStream();
-                    ctx.Request.InputStream.CopyTo(body);
-                    string qs = DTOUtil.FromBytes<string>(body.ToArray()) ?? string.Empty;
-                    var auth = ctx.Request.Cookies["RBForm"];
-                    var form = ParseQuery(qs);
-                    Console.WriteLine("{0} {1}", path, qs);
-                    answer = game.Handle(path == "/open.do", form, auth == null ? string.Empty : auth.Value);
-                }
-                else
-                {
-                    ctx.Response.StatusCode = 404;
-                }
-                if (answer != null)
-                {
-                    ctx.Response.ContentType = "application/octet-stream";
-                    ctx.Response.OutputStream.Write(answer, 0, answer.Length);
-                }
+                var body = new MemoryStream();
+                ctx.Request.InputStream.CopyTo(body);
+                string qs = DTOUtil.FromBytes<string>(body.ToArray());
+                var auth = ctx.Request.Cookies["RBForm"];
+                Console.WriteLine("{0} {1}", ctx.Request.Url.AbsolutePath, qs);
+                byte[] answer = game.Handle(ParseQuery(qs), auth == null ? string.Empty : auth.Value);
+                ctx.Response.ContentType = "application/octet-stream";
+                ctx.Response.OutputStream.Write(answer, 0, answer.Length);
                 ctx.Response.Close();
             }
         }

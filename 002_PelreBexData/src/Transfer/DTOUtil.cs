@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.IO;
 using ProtoBuf.Meta;
 
@@ -10,8 +9,7 @@ namespace PelreBex.Data.Transfer
     /// </summary>
     public static class DTOUtil
     {
-        private static readonly RuntimeTypeModel s_model = CreateModel();
-        private static readonly ConcurrentDictionary<Type, bool> s_rigTypes = new ConcurrentDictionary<Type, bool>();
+        private static readonly RuntimeTypeModel s_model = RuntimeTypeModel.Create();
 
         public static DTORig CreateCode(EnumMessageCode code)
         {
@@ -46,32 +44,23 @@ namespace PelreBex.Data.Transfer
         public static T FromBytes<T>(byte[] bytes)
         {
             Prepare(typeof(T));
-            using (var ms = new MemoryStream(bytes ?? new byte[0]))
+            using (var ms = new MemoryStream(bytes))
             {
                 return (T)s_model.Deserialize(ms, null, typeof(T));
             }
         }
 
-        private static RuntimeTypeModel CreateModel()
-        {
-            var model = RuntimeTypeModel.Create();
-            model.Add(typeof(DTORig), true);
-            return model;
-        }
-
         // DTORig<T>不作为DTORig的子类型登记, 而是单独登记: 1,2与DTORig相同, 3为Data
         private static void Prepare(Type type)
         {
-            if (!type.IsGenericType || type.GetGenericTypeDefinition() != typeof(DTORig<>) || s_rigTypes.ContainsKey(type))
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(DTORig<>))
             {
-                return;
-            }
-            lock (s_model)
-            {
-                if (!s_rigTypes.ContainsKey(type))
+                lock (s_model)
                 {
-                    s_model.Add(type, false).Add(1, "MsgCode").Add(2, "LocalState").Add(3, "Data");
-                    s_rigTypes[type] = true;
+                    if (!s_model.IsDefined(type))
+                    {
+                        s_model.Add(type, false).Add(1, "MsgCode").Add(2, "LocalState").Add(3, "Data");
+                    }
                 }
             }
         }

@@ -12,7 +12,7 @@ namespace UnityFrame.Utils
         {
             using (var md5 = MD5.Create())
             {
-                var bytes = md5.ComputeHash(Encoding.UTF8.GetBytes(text ?? string.Empty));
+                var bytes = md5.ComputeHash(Encoding.UTF8.GetBytes(text));
                 var sb = new StringBuilder();
                 foreach (var b in bytes)
                 {
