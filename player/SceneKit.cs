@@ -52,10 +52,7 @@ public static class Kit
             int n;
             if (f.FieldType == typeof(GameObject[]) && sizes.TryGetValue(f.Name, out n))
             {
-                var items = (GameObject[])f.GetValue(c);
-                if (items != null && items.Length > 0)
-                    continue;
-                items = new GameObject[n];
+                var items = new GameObject[n];
                 for (int i = 0; i < n; i++)
                     items[i] = Placeholder(c.gameObject, f.Name + (i + 1));
                 f.SetValue(c, items);
@@ -112,10 +109,7 @@ public static class Kit
         for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
         {
             foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
-            {
-                if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false))
-                    yield return f;
-            }
+                yield return f;
         }
     }
 

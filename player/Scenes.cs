@@ -163,16 +163,14 @@ public static partial class Scenes
     static GameObject RecommendPrefab()
     {
         GameObject go = Kit.Go(null, "recommend");
-        Kit.Add<RecommendHeroScript>(go, r => r.PlayerHeros = Kit.Models(go, "hero", 5));
-        Kit.Wire(go.GetComponent<RecommendHeroScript>());
+        Kit.Wire(Kit.Add<RecommendHeroScript>(go, r => r.PlayerHeros = Kit.Models(go, "hero", 5)));
         return go;
     }
 
     static GameObject RecommendCarPrefab()
     {
         GameObject go = Kit.Go(null, "recommendCar");
-        Kit.Add<RecommendCarScript>(go, r => r.PlayerCars = Kit.Models(go, "car", 7));
-        Kit.Wire(go.GetComponent<RecommendCarScript>());
+        Kit.Wire(Kit.Add<RecommendCarScript>(go, r => r.PlayerCars = Kit.Models(go, "car", 7)));
         return go;
     }
 

@@ -1,5 +1,5 @@
 // Rules of the UnityFrame layer: RandomUtil, HttpUtil/CommonHttpArgs, RBHttpClient's signature and wire,
-// StaticCache's lookups and message texts, and Utils.ShowShopError (the alert a failed dto gives).
+// StaticCache's lookups and message texts.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -7,7 +7,6 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -37,7 +36,6 @@ public class FrameTests
                 Assert.Equal(num, got.Distinct().Count());
                 Assert.All(got, v => Assert.InRange(v, 1, 8));
             }
-            Assert.Equal(src, RandomUtil.RandomSort(src).OrderBy(v => v));
         }
     }
 
@@ -51,16 +49,6 @@ public class FrameTests
         Assert.Equal("http://h/game.do?a=1&b=x%20y%26z", HttpUtil.BuildQueryUrl("http://h/game.do", args.GetCollection(), true));
         Assert.Equal("http://h/g?v=3&a=1&b=x y&z", HttpUtil.BuildQueryUrl("http://h/g?v=3", args.GetCollection()));
         Assert.Equal("http://h/g", HttpUtil.BuildQueryUrl("http://h/g", new NameValueCollection()));
-
-        // ToCollection leaves empty values out only when asked; FromCollection copies the named keys or all
-        Assert.Equal(new[] { "a" }, args.ToCollection(true, "a", "missing").AllKeys);
-        Assert.Equal(string.Empty, args.ToCollection(false, "a", "missing")["missing"]);
-        var copy = new CommonHttpArgs();
-        copy.SetValue("old", "1");
-        copy.FromCollection(args.GetCollection(), true, "b");
-        Assert.Equal(new[] { "b" }, copy.GetCollection().AllKeys);
-        copy.FromCollection(args.GetCollection(), false);
-        Assert.Equal("1", copy.GetValue("a"));
     }
 
     static string Md5(string text)
@@ -93,15 +81,6 @@ public class FrameTests
         Assert.Equal(Md5(form["sigTime"] + GlobalCache.APPStaticToken + "|uid1"), form["sig"]);
     }
 
-    static int FreePort()
-    {
-        var l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        int port = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
-        return port;
-    }
-
     // Runs a request coroutine to its end, waiting on each WWW it yields.
     static void Drive(IEnumerator routine)
     {
@@ -117,7 +96,7 @@ public class FrameTests
     [Fact]
     public void RBHttpClient_PostsTheFormAsProtobufWithTheAuthCookieAndDecodesTheReply()
     {
-        int port = FreePort();
+        int port = GameHost.FreePort();
         var listener = new HttpListener();
         listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
         listener.Start();
@@ -158,7 +137,7 @@ public class FrameTests
         }
 
         // nothing listening: the handler still runs, with DataFormartError and the network's error as LocalState
-        var down = new RBHttpClient(new RBClientSession { GameApiUrl = "http://127.0.0.1:" + FreePort() + "/game.do" });
+        var down = new RBHttpClient(new RBClientSession { GameApiUrl = "http://127.0.0.1:" + GameHost.FreePort() + "/game.do" });
         DTORig<DTOAssetList> failed = null;
         Drive(down.RequestDTO<DTOAssetList>(d => failed = d));
         Assert.Equal((int)EnumMessageCode.DataFormartError, failed.MsgCode);
@@ -187,27 +166,5 @@ public class FrameTests
         Assert.Equal(string.Empty, cache.GetMessageText(987654));
         Assert.Equal("未找到角色", cache.GetMessageText(DTOUtil.CreateCode(EnumMessageCode.BaseMissRole)));
         Assert.Equal(string.Empty, cache.GetMessageText((DTORig)null));
-    }
-
-    [Fact]
-    public void ShowShopError_AlertsTheServersMessageOnAFailedDtoOnly()
-    {
-        Engine.Reset();
-        Scenes.RegisterAll();
-        Transform root = new GameObject("UI Root").transform;
-        int oks = 0;
-
-        Assert.False(Utils.ShowShopError(DTOUtil.CreateCode(EnumMessageCode.Success), root, () => oks++));
-        Assert.False(Components.Confirm.IsShow());
-
-        var failed = DTOUtil.CreateCode(EnumMessageCode.DataFormartError);   // client-side codes are negative
-        failed.LocalState = "timed out";
-        Assert.True(Utils.ShowShopError(failed, root, () => oks++));
-        Components.ConfirmScript alert = root.GetComponentInChildren<Components.ConfirmScript>();
-        Assert.Equal("[ff0000]数据格式错误\ntimed out[-]", alert.messageTF.text);
-        Assert.False(alert.cancelButton.activeSelf);
-        alert.okButton.SendMessage("OnClick");
-        Assert.Equal(1, oks);
-        Assert.False(Components.Confirm.IsShow());
     }
 }

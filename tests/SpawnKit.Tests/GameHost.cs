@@ -1,7 +1,7 @@
-// The game as the job tests play it. GameHost (one per test run of JobTests) starts the game server stand-in, the
-// GameServer.dll built into the test output, on a free loopback port and names it to the client through
-// SPAWNKIT_API. Play drives the player as typed commands do (Program.Start, Program.Execute) and reads back what
-// it shows; each test runs in its own working folder, so PlayerPrefs.txt, and with it the account, is its own.
+// The game as the job tests play it. GameHost (one per test class that uses it) starts the game server stand-in,
+// the GameServer.dll built into the test output, on a free loopback port and names it to the client through
+// SPAWNKIT_API and GlobalCache's session. Play drives the player as typed commands do (Program.Start,
+// Program.Execute) and reads back what it shows; each test runs in its own working folder, so PlayerPrefs.txt, and with it the account, is its own.
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -10,20 +10,17 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
+using UnityFrame.Cache;
 using UnityFrame.HttpClient.TALLELIO;
 using Xunit;
 
 public sealed class GameHost : IDisposable
 {
-    public readonly string Api;
     readonly Process server;
 
     public GameHost()
     {
-        var free = new TcpListener(IPAddress.Loopback, 0);
-        free.Start();
-        int port = ((IPEndPoint)free.LocalEndpoint).Port;
-        free.Stop();
+        int port = FreePort();
         var psi = new ProcessStartInfo("dotnet") { UseShellExecute = false, RedirectStandardOutput = true };
         psi.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "GameServer.dll"));
         psi.ArgumentList.Add(port.ToString());
@@ -41,8 +38,20 @@ public sealed class GameHost : IDisposable
             {
             }
         }
-        Api = "http://127.0.0.1:" + port;
-        Environment.SetEnvironmentVariable("SPAWNKIT_API", Api);
+        string api = "http://127.0.0.1:" + port;
+        Environment.SetEnvironmentVariable("SPAWNKIT_API", api);
+        // GlobalCache takes SPAWNKIT_API when first used; another test class may have used it before this server
+        GlobalCache.Instance.Session.GameApiUrl = api + "/game.do";
+        GlobalCache.Instance.Session.OpenApiUrl = api + "/open.do";
+    }
+
+    public static int FreePort()
+    {
+        var free = new TcpListener(IPAddress.Loopback, 0);
+        free.Start();
+        int port = ((IPEndPoint)free.LocalEndpoint).Port;
+        free.Stop();
+        return port;
     }
 
     public void Dispose()
@@ -178,16 +187,23 @@ public static class Play
     public static void OtherPlayers(int count, int score)
     {
         Engine.Reset();
-        Host host = new GameObject("host").AddComponent<Host>();
         for (int i = 0; i < count; i++)
         {
-            string uid = Guid.NewGuid().ToString("N");
-            RBHttpFacade.Login(host, d => { }, uid);
-            Run("wait 0");
-            RBHttpFacade.RoleInit2(host, d => { }, "p" + uid.Substring(0, 10), string.Empty);
-            Run("wait 0");
+            SignUp();
             ServerRace(score + i, 0);
         }
+    }
+
+    // A new account and its role on the server, signed in through the game's calls; returns the object that asked.
+    public static Host SignUp()
+    {
+        Host host = new GameObject("host").AddComponent<Host>();
+        string uid = Guid.NewGuid().ToString("N");
+        RBHttpFacade.Login(host, d => { }, uid);
+        Run("wait 0");
+        RBHttpFacade.RoleInit2(host, d => { }, "p" + uid.Substring(0, 10), string.Empty);
+        Run("wait 0");
+        return host;
     }
 
     public class Host : MonoBehaviour

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Threading;
 using PelreBex.Data.Transfer;
 using UnityEngine;
-using UnityFrame.Cache;
 using Xunit;
 using static Play;
 
@@ -16,12 +15,9 @@ public class JobTests : IClassFixture<GameHost>, IDisposable
     readonly string home = Environment.CurrentDirectory;
     readonly string work = Directory.CreateTempSubdirectory("spawnkit-job").FullName;
 
-    public JobTests(GameHost host)
+    public JobTests()
     {
         Environment.CurrentDirectory = work;
-        // GlobalCache takes SPAWNKIT_API when first used; another test class may have used it before this run's server
-        GlobalCache.Instance.Session.GameApiUrl = host.Api + "/game.do";
-        GlobalCache.Instance.Session.OpenApiUrl = host.Api + "/open.do";
     }
 
     public void Dispose()
@@ -423,43 +419,6 @@ public class JobTests : IClassFixture<GameHost>, IDisposable
         float[] now = Engine.Objects.Where(go => go.name.StartsWith("track")).Select(go => go.transform.position.z).ToArray();
         Assert.Equal(tracks.Length, now.Length);        // the same pieces of track, moved ahead
         Assert.True(now.Min() > tracks.Max(), string.Join(" ", tracks) + " / " + string.Join(" ", now) + " car " + car.position.z);
-    }
-
-    [Fact]
-    public void Job19_PickingUpACoinAndCrashingIntoACar()
-    {
-        ToMenu();
-        ToRace();
-        GameObject player = GameObject.Find("Player");
-        PlayerCache cache = PlayerCache.instance;
-        // no physics engine: the test sends the trigger messages the engine would when the two meet
-        GameObject coin = Ahead("coin");
-        float coins = cache.coin;
-        player.SendMessage("OnTriggerEnter", coin.GetComponent<Collider>());
-        Assert.Equal(coins + 1, cache.coin);
-        Assert.False(coin.GetComponent<SpawnKit.PoolItemBase>().activeFlag);
-        Run("wait 1");
-        Assert.Equal(((int)coins + 1).ToString(), Text("GameUIController/coinTF"));
-
-        GameObject npc = Ahead("npc");
-        float speed = cache.realSpeed, oil = cache.oilRate;
-        npc.transform.Find("body").gameObject.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
-        Run("wait 0.1");
-        Assert.True(cache.realSpeed < speed / 2, cache.realSpeed + " / " + speed);
-        Assert.True(cache.oilRate < oil, cache.oilRate + " / " + oil);
-    }
-
-    // The nearest pooled item of that kind ahead of the car, driving on until there is one.
-    static GameObject Ahead(string key)
-    {
-        Transform car = GameObject.Find("Player").transform;
-        for (int i = 0; i < 30; i++, Run("wait 1"))
-        {
-            GameObject item = Pooled(key).Where(c => c.transform.position.z > car.position.z).OrderBy(c => c.transform.position.z).FirstOrDefault();
-            if (item != null)
-                return item;
-        }
-        throw new Xunit.Sdk.XunitException("no " + key + " ahead");
     }
 
     static GameObject[] Pooled(string key)

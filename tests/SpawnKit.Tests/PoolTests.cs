@@ -199,16 +199,14 @@ public class PoolTests
         Engine.Reset();
         PoolCollider trigger = Item<PoolCollider>("recycler", new Vector3(0, 0, 10));
         PoolRotate ahead = Item<PoolRotate>("ahead", new Vector3(0, 0, 12));
-        PoolRotate behind = Item<PoolRotate>("behind", new Vector3(0, 0, 5));
         PoolItemBase plain = Item<PoolItemBase>("plain", new Vector3(0, 0, 12));
-        foreach (PoolItemBase p in new[] { ahead, behind, plain })
+        foreach (PoolItemBase p in new[] { ahead, plain })
         {
             p.SetActive(true);
             trigger.SendMessage("OnTriggerExit", p.GetComponent<Collider>());
         }
         Assert.True(ahead.activeFlag);
-        Assert.False(behind.activeFlag);
-        Assert.False(plain.activeFlag);
+        Assert.False(plain.activeFlag);                        // recycled wherever it leaves (a rotating one behind: job 18)
     }
 
     [Fact]

@@ -1,6 +1,6 @@
 // Rules of a race: PlayerCache's speeds and rates, the mission goals (MissionEvalPair, MissionConditionTile's
 // text), MissionCalcPrize through mission races, and the pickups' HitItem and the colliders' trigger handlers
-// in a running score race (no physics engine here: the test calls OnTriggerEnter/Exit as the engine would).
+// (job 19) in a running score race (no physics engine here: the test calls OnTriggerEnter/Exit as the engine would).
 // The races run the player's Racing scene against the game server stand-in (GameHost), on a role made for the test.
 using System;
 using System.Collections.Generic;
@@ -8,33 +8,14 @@ using System.Threading;
 using PelreBex.Data.Transfer;
 using SpawnKit;
 using UnityEngine;
-using UnityFrame.Cache;
 using UnityFrame.HttpClient.TALLELIO;
 using Xunit;
 
 public class RaceTests : IClassFixture<GameHost>
 {
     #region server and race
-    public RaceTests(GameHost host)
-    {
-        GlobalCache.Instance.Session.GameApiUrl = host.Api + "/game.do";
-        GlobalCache.Instance.Session.OpenApiUrl = host.Api + "/open.do";
-    }
-
-    // Frames until no request is pending (the network is near instant against simulated time).
-    static void Settle()
-    {
-        DateTime until = DateTime.UtcNow.AddSeconds(20);
-        for (int idle = 0; idle < 3 && DateTime.UtcNow < until;)
-        {
-            bool pending = Engine.Pending > 0;
-            if (pending)
-                Thread.Sleep(1);
-            Engine.Step();
-            idle = pending || Engine.Pending > 0 ? 0 : idle + 1;
-        }
-    }
-
+    // Simulated seconds at 60 frames each, a request out taking real time (the network is near instant against
+    // simulated time), then frames until none is pending.
     static void Drive(float seconds)
     {
         for (int i = 0; i < seconds * 60; i++)
@@ -43,7 +24,7 @@ public class RaceTests : IClassFixture<GameHost>
                 Thread.Sleep(1);
             Engine.Step();
         }
-        Settle();
+        Play.Run("wait 0");
     }
 
     // A new role on the server, its state in DataHolder as LoadingUI keeps it.
@@ -51,16 +32,11 @@ public class RaceTests : IClassFixture<GameHost>
     {
         Engine.Reset();
         Scenes.RegisterAll();
-        Play.Host host = new GameObject("host").AddComponent<Play.Host>();
-        string uid = Guid.NewGuid().ToString("N");
-        RBHttpFacade.Login(host, d => { }, uid);
-        Settle();
-        RBHttpFacade.RoleInit2(host, d => { }, "r" + uid.Substring(0, 8), string.Empty);
-        Settle();
+        Play.Host host = Play.SignUp();
         RBHttpFacade.GetRoleInfo(host, d => DataHolder.SetUserBasicInfo(d.Data));
         RBHttpFacade.GetRoleDetail(host, d => DataHolder.SetUserDetailInfo(d.Data), 0);
         RBHttpFacade.MissionGetRole(host, d => DataHolder.SetMissionInfo(d.Data.RoleInfo));
-        Settle();
+        Play.Run("wait 0");
         Assert.NotNull(DataHolder.GetMissionInfo());
     }
 
@@ -352,11 +328,6 @@ public class RaceTests : IClassFixture<GameHost>
         Assert.False(passed.activeFlag);
     }
 
-    static Components.ConfirmScript Confirm()
-    {
-        return GameObject.Find("confirm(Clone)").GetComponent<Components.ConfirmScript>();
-    }
-
     [Fact]
     public void GasButton_FullGasIsFreeThenCostsDiamondsAndLackingThemOffersTheSdksDiamondPack()
     {
@@ -375,8 +346,8 @@ public class RaceTests : IClassFixture<GameHost>
 
         pc.HitGasButton();
         Assert.True(cache.gamePause);
-        Assert.Equal(string.Format(Strings.TXT_GasRate_Diamond, 50), Confirm().messageTF.text);
-        Confirm().cancelButton.SendMessage("OnClick");
+        Assert.Equal(string.Format(Strings.TXT_GasRate_Diamond, 50), Play.Text("confirm(Clone)/messageTF"));
+        Play.Run("click cancelButton");
         Drive(1f);
         Assert.False(cache.gamePause);
 
@@ -384,8 +355,8 @@ public class RaceTests : IClassFixture<GameHost>
         DataHolder.UpdateAsset(new List<DTOAssetItem> { new DTOAssetItem { AssetType = 1, Value = 10 } });
         float gas = cache.gasRate;
         pc.HitGasButton();
-        Assert.Equal(string.Format(Strings.TXT_GasRate_Cash, 50, "500钻石"), Confirm().messageTF.text);
-        Confirm().okButton.SendMessage("OnClick");                    // shop.newbill, then the SDK answers unpaid
+        Assert.Equal(string.Format(Strings.TXT_GasRate_Cash, 50, "500钻石"), Play.Text("confirm(Clone)/messageTF"));
+        Play.Run("click okButton");                                   // shop.newbill, then the SDK answers unpaid
         Drive(1.5f);
         Assert.False(cache.gamePause);
         Assert.InRange(cache.gasRate, gas, gas + 10f);                // only the slow refill
@@ -394,7 +365,7 @@ public class RaceTests : IClassFixture<GameHost>
         typeof(Engine).Assembly.GetType("UnityEngine.ChannelActivity")
             .GetField("paid", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, true);
         pc.HitGasButton();
-        Confirm().okButton.SendMessage("OnClick");
+        Play.Run("click okButton");
         Drive(2.5f);
         Assert.True(cache.gasRate > 99f);                             // paid: full gas
         Assert.True(cache.furyFlag);

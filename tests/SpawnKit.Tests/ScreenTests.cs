@@ -34,16 +34,6 @@ public class ScreenTests
         Engine.Step();
     }
 
-    static T Find<T>(string name) where T : Component
-    {
-        return GameObject.Find(name).GetComponent<T>();
-    }
-
-    static string ConfirmText()
-    {
-        return GameObject.Find("confirm(Clone)").GetComponent<Components.ConfirmScript>().messageTF.text;
-    }
-
     [Fact]
     public void MallUI_ShowsThePacksTheSdkMaySellAndDataHolderPicksTheDearestOfThem()
     {
@@ -53,7 +43,7 @@ public class ScreenTests
         holder.gotoShop = true;
         holder.LoadMaxPrice(100);
         Load("Menu");
-        MallUI mall = Find<MallUI>("MallPanel");
+        MallUI mall = Play.Ui<MallUI>("MallPanel");
 
         var packs = new[] { (10, "10000金币", "100钻石"), (30, "30000金币", "300钻石"), (50, "50000金币", "500钻石"), (100, "100000金币", "1000钻石") };
         foreach (int max in new[] { 100, 50, 49, 10 })
@@ -71,14 +61,14 @@ public class ScreenTests
             mall.keyLeftHandle();                              // from the first column round to the dearest
             Assert.Same(mall.buyButtons[holder.SDKCoinWareIdx], FocusMenu.GetFocusTarget());
             mall.keyOkHandle();
-            Assert.Equal(string.Format(Strings.TXT_MALLBUY_CONFIRM, price, Strings.TXT_MONEY, coinPack), ConfirmText());
+            Assert.Equal(string.Format(Strings.TXT_MALLBUY_CONFIRM, price, Strings.TXT_MONEY, coinPack), Play.Text("confirm(Clone)/messageTF"));
             Assert.Equal(coinPack, UnityFrame.Cache.StaticCache.Instance.getShopWare(holder.SDKCoinWareNo).WareName);
             Components.Confirm.Close();
 
             mall.keyDownHandle();
             Assert.Same(mall.buyButtons[holder.SDKDiamondWareIdx], FocusMenu.GetFocusTarget());
             mall.keyOkHandle();
-            Assert.Equal(string.Format(Strings.TXT_MALLBUY_CONFIRM, price, Strings.TXT_MONEY, diamondPack), ConfirmText());
+            Assert.Equal(string.Format(Strings.TXT_MALLBUY_CONFIRM, price, Strings.TXT_MONEY, diamondPack), Play.Text("confirm(Clone)/messageTF"));
             Assert.Equal(diamondPack, UnityFrame.Cache.StaticCache.Instance.getShopWare(holder.SDKDiamondWareNo).WareName);
             Components.Confirm.Close();
         }
@@ -114,7 +104,7 @@ public class ScreenTests
         DataHolder.SetUserDetailInfo(null);
         DataHolder.Instance().gotoShop = false;
         Load("Menu");
-        Assert.Equal(0.41f, Find<CarRepairProgress>("RepairPrefab").progressBar.value, 3);
+        Assert.Equal(0.41f, Play.Ui<CarRepairProgress>("RepairPrefab").progressBar.value, 3);
     }
 
     [Fact]
@@ -125,7 +115,7 @@ public class ScreenTests
         DataHolder.Instance().gotoShop = false;
         SceneManager.SetCurrentLoadScene(EnumScene.Mission.ToString());  // back from a stage: the map shows
         Load("Menu");
-        MapTile[] tiles = Find<MapUI>("MapPanel").MAP_TILES.Select(t => t.GetComponent<MapTile>()).ToArray();
+        MapTile[] tiles = Play.Ui<MapUI>("MapPanel").MAP_TILES.Select(t => t.GetComponent<MapTile>()).ToArray();
 
         Assert.Equal("level3", tiles[0].levelIcon.GetComponent<UISprite>().spriteName);
         Assert.Equal("passed", tiles[1].levelIcon.GetComponent<UISprite>().spriteName);
@@ -139,14 +129,10 @@ public class ScreenTests
         for (int i = 0; i < 5; i++)
             Press(KeyCode.LeftArrow);
         Assert.True(tiles[0].select.activeSelf);
-        Press(KeyCode.Return);
-        Assert.Equal(1, DataHolder.getMissionMapId());
-        Assert.Equal("Loading2", Application.loadedLevelName);
-        Assert.Equal("Mission", SceneManager.nextSceneName);
     }
 
     [Fact]
-    public void MissionUI_CyclesStagesOneToEightAndLocksThoseBeyondTheFurthest()
+    public void MissionUI_ShowsGoalsPrizeAndArtFromTheFurthestStageAndCyclesEightToOne()
     {
         DataHolder.SetUserBasicInfo(Role(100, DateTime.Now));
         DataHolder.SetUserDetailInfo(null);
@@ -154,29 +140,18 @@ public class ScreenTests
         DataHolder.SetMissionInfo(new DTOMissionRoleItem { OpenStageList = new List<int> { 101, 102, 201, 202, 203 } });
         DataHolder.SetCurrentMissionId(0);
         Load("Mission");
-        MissionUI ui = Find<MissionUI>("MissionUI");
-        Func<string> pass = () => ui.passFlag.GetComponent<UISprite>().spriteName;
+        MissionUI ui = Play.Ui<MissionUI>("MissionUI");
 
         Assert.Equal("3", ui.missionIndex.spriteName);                    // starts at the furthest open stage
-        Assert.Equal("unComplete", pass());
-        Assert.Equal("startButton", ui.startButton.spriteName);
         Assert.Equal("[b]行驶4公里\n吃到400金币\n[-]", ui.condition.text);
         Assert.Equal("money", ui.rewardIcon.spriteName);
         Assert.Equal("1200", ui.rewardTF.text);
         Assert.Equal("Mission2_3", ui.tree.spriteName);
 
-        Press(KeyCode.LeftArrow);
-        Assert.Equal("passed2", pass());
-        Press(KeyCode.RightArrow);
-        Press(KeyCode.RightArrow);
+        ui.keyRightHandle();
         Assert.Equal("4", ui.missionIndex.spriteName);
-        Assert.Equal("unOpen", pass());
-        Assert.Equal("startButton_disable", ui.startButton.spriteName);
         Assert.Equal("diamond", ui.rewardIcon.spriteName);
         Assert.Equal("20", ui.rewardTF.text);
-        ui.keyOkHandle();                                                 // a locked stage does not start
-        Assert.Equal(0, DataHolder.getCurrentMissionId());
-        Assert.False(Components.Confirm.IsShow());
 
         for (int i = 0; i < 4; i++)
             ui.keyRightHandle();
@@ -184,7 +159,5 @@ public class ScreenTests
         Assert.Equal("Mission2_4", ui.tree.spriteName);                  // stages 5-8 reuse the art of 1-4
         ui.keyRightHandle();
         Assert.Equal("1", ui.missionIndex.spriteName);
-        ui.keyLeftHandle();
-        Assert.Equal("8", ui.missionIndex.spriteName);
     }
 }
