@@ -29,12 +29,14 @@ namespace GameServer
 
     internal class Game
     {
-        // a new role's purse
-        private const int StartCoin = 10000, StartDiamond = 100;
+        // a new role's purse: enough for car 2 (20000 coins), not for car 3
+        private const int StartCoin = 30000, StartDiamond = 100;
         // diamond prices the race screen states (PlayerConfig: oilCostDiamond, gasCostDiamond, missionTimeCostDiamond)
         private const int RefuelDiamond = 50, AddGasDiamond = 50, DeferDiamond = 20;
         // HP a race takes from the car; one diamond mends up to this many missing HP
         private const int RaceWear = 20, HPPerDiamond = 5;
+        // coins to open map N: (N - 1) times this
+        private const int OpenMapCoin = 15000;
         private const int PageSize = 10;
 
         private readonly DTOStaticData _misc;
@@ -400,19 +402,20 @@ namespace GameServer
             };
         }
 
-        // stageno names a map: it opens that map's first stage
+        // stageno names a map: it opens that map's first stage for the map's price
         private DTORig<DTOMissionRole> MissionOpen(Role r, Dictionary<string, string> form)
         {
-            int stageId = IntArg(form, "stageno") * 100 + 1;
+            int mapNo = IntArg(form, "stageno"), stageId = mapNo * 100 + 1;
             if (!_misc.MissionStageList.Exists(s => s.StageId == stageId))
             {
                 return Fail<DTOMissionRole>(EnumMessageCode.MissionRaceMissConfig);
             }
-            if (!r.OpenStages.Add(stageId))
+            if (r.OpenStages.Contains(stageId))
             {
                 return Fail<DTOMissionRole>(EnumMessageCode.MissionRaceExistsStage);
             }
-            return Ok(MissionRole(r));
+            var price = One(new StaticAssetItem { AssetType = (int)EnumAssetType.Coin, Value = (mapNo - 1) * OpenMapCoin });
+            return Buy(r, price, () => { r.OpenStages.Add(stageId); return MissionRole(r); });
         }
 
         private DTORig<DTOMissionRaceStart> MissionStart(Role r, Dictionary<string, string> form)

@@ -83,7 +83,7 @@ public class JobTests : IClassFixture<GameHost>, IDisposable
         string screen = Screen();
         Assert.Contains("UIController/nameTF: \"" + name + "\"", screen);
         Assert.Contains("models: car1 hero1", screen);
-        Assert.Contains("Coin/valueTF: \"10000\"", screen);
+        Assert.Contains("Coin/valueTF: \"30000\"", screen);
     }
 
     [Fact]
@@ -166,27 +166,21 @@ public class JobTests : IClassFixture<GameHost>, IDisposable
         Assert.Equal("2", Text("UpgradeRolePanel/levelTF"));
         Assert.Equal("2000", Text("UpgradeRolePanel/costTF"));
         Assert.Equal(2, DataHolder.getRoleByNo(1).HeroLv);
-        Assert.Equal(9000, DataHolder.GetCoin());
+        Assert.Equal(29000, DataHolder.GetCoin());
     }
 
     [Fact]
     public void Job09_CarsBuyTheEarlierCarFirstSetOnAndUpgradeThreeProperties()
     {
-        ToMenu();
-        ServerRace(0, 15000);       // coins enough for 追风 (20000)
-        Boot();
-        Assert.Contains("[scene Loading2]\n[scene CreateCar]", Run("down", "down", "down", "ok"));
+        ToMenu();                   // the start purse: 30000 coins, enough for 追风 (20000)
+        Assert.Contains("[scene Loading2]\n[scene CreateCar]", Run("click upgradeCarButton"));
         Assert.Equal("旋风", Text("CreateCarUI/carNameTF"));
-        Run("right", "right", "ok");
-        Assert.Equal("银箭", Text("CreateCarUI/carNameTF"));
-        Assert.Equal("需要先购买赛车【追风】，是否购买？", Text("confirm(Clone)/messageTF"));
-        Assert.Contains("Alert Message = [ff0000]恭喜您，【追风】购买成功[-]", Run("ok"));
-        Assert.Equal(5000, DataHolder.GetCoin());
-        Assert.Null(DataHolder.getCarByNo(3));
-
-        Run("ok", "left");
+        Run("right");
         Assert.Equal("追风", Text("CreateCarUI/carNameTF"));
-        Assert.Equal(2, DataHolder.GetUserBasicInfo().RoleInfo.OnCarNo);
+        Assert.Contains("Alert Message = [ff0000]恭喜您，【追风】购买成功[-]", Run("ok"));
+        Assert.Equal(10000, DataHolder.GetCoin());
+
+        Run("ok");
         foreach (string prop in new[] { "acceleration", "highSpeed", "fuelEconomy" })
         {
             float bar = Bar("CreateCarUI/PropertyPanel/" + prop + "Bar");
@@ -198,7 +192,15 @@ public class JobTests : IClassFixture<GameHost>, IDisposable
         }
         DTOCarItem car = DataHolder.getCarByNo(2);
         Assert.Equal((2, 2, 2), (car.AccSpeedLv, car.MaxSpeedLv, car.MaxDistanceLv));
-        Assert.Equal(3500, DataHolder.GetCoin());
+        Assert.Equal(8500, DataHolder.GetCoin());
+
+        Run("right", "right", "ok");
+        Assert.Equal("赤焰", Text("CreateCarUI/carNameTF"));
+        Assert.Equal("需要先购买赛车【银箭】，是否购买？", Text("confirm(Clone)/messageTF"));
+        Run("back", "left", "left");
+        Assert.Contains("[scene Menu]", Run("back"));
+        Assert.Equal(2, DataHolder.GetUserBasicInfo().RoleInfo.OnCarNo);
+        Assert.Contains("models: car2 hero1", Screen());
     }
 
     [Fact]
@@ -216,7 +218,7 @@ public class JobTests : IClassFixture<GameHost>, IDisposable
         screen = Screen();
         Assert.DoesNotContain("confirm(Clone)", screen);
         Assert.Contains("focus: MallPanel/buyButtons2", screen);
-        Assert.Equal(10000, DataHolder.GetCoin());
+        Assert.Equal(30000, DataHolder.GetCoin());
         Run("right");
         Assert.Contains("focus: MallPanel/buyButtons3", Screen());
     }
@@ -254,6 +256,13 @@ public class JobTests : IClassFixture<GameHost>, IDisposable
         Assert.Contains("想要加入你的队伍！", Text("recommend(Clone)/tip"));
         Run("down", "ok");          // go on: the car offer
         Assert.Equal("驾驶追风，让你体验真正的速度与激情！", Text("recommendCar(Clone)/tip"));
+        Assert.DoesNotContain("recommendCar(Clone)/coinTip", Screen());
+        Assert.Contains("[scene Racing]", Run("ok"));   // hired, set on, and off to the race
+        Assert.Equal(2, DataHolder.GetUserBasicInfo().RoleInfo.OnCarNo);
+        Assert.Equal(10000, DataHolder.GetCoin());
+
+        Boot();
+        Run("ok", "ok", "down", "ok");                  // the next car, 银箭, costs 50000
         Assert.Contains("recommendCar(Clone)/coinTip", Screen());
         Run("ok");
         Assert.Equal("金币不足，是否花费【100元】购买【100000金币】？", Text("confirm(Clone)/messageTF"));
@@ -261,14 +270,6 @@ public class JobTests : IClassFixture<GameHost>, IDisposable
         string screen = Screen();
         Assert.DoesNotContain("confirm(Clone)", screen);
         Assert.Contains("focus: recommendCar(Clone)/", screen);
-
-        ServerRace(0, 15000);
-        Boot();
-        Run("ok", "ok", "down", "ok");
-        Assert.DoesNotContain("recommendCar(Clone)/coinTip", Screen());
-        Assert.Contains("[scene Racing]", Run("ok"));   // hired, set on, and off to the race
-        Assert.Equal(2, DataHolder.GetUserBasicInfo().RoleInfo.OnCarNo);
-        Assert.Equal(5000, DataHolder.GetCoin());
     }
 
     [Fact]
@@ -305,20 +306,27 @@ public class JobTests : IClassFixture<GameHost>, IDisposable
     }
 
     [Fact]
-    public void Job14_MissionMapOpensAStage()
+    public void Job14_MissionMapOpensAStageForItsPriceAndRefusesOneTheRoleCannotPay()
     {
         ToMenu();
         Run("down", "ok");
         Assert.Equal("level1", Sprite("MapPanel/map1/levelIcon"));
         Assert.Contains("MapPanel/map2/lockIcon", Screen());
-        Run("right", "ok");
+        Run("right", "ok");         // map 2: 15000 of the 30000 coins
         string screen = Screen();
         Assert.Contains("MapPanel/map2/levelIcon: [level1]", screen);
         Assert.DoesNotContain("MapPanel/map2/lockIcon", screen);
-        Assert.Contains("MapPanel/map3/lockIcon", screen);
+        Assert.Contains("Coin/valueTF: \"15000\"", screen);
         Assert.Equal(new[] { 101, 201 }, DataHolder.GetMissionInfo().OpenStageList);
 
-        Assert.Contains("[scene Mission]", Run("ok"));
+        Assert.Contains("Alert Message = [ff0000]金币不足，无法完成[-]", Run("right", "ok"));     // map 3: 30000
+        Run("ok");
+        screen = Screen();
+        Assert.Contains("focus: MapPanel/map3", screen);
+        Assert.Contains("MapPanel/map3/lockIcon", screen);
+        Assert.Equal(15000, DataHolder.GetCoin());
+
+        Assert.Contains("[scene Mission]", Run("left", "ok"));
         Assert.Equal(2, DataHolder.getMissionMapId());
     }
 
@@ -368,7 +376,7 @@ public class JobTests : IClassFixture<GameHost>, IDisposable
         Assert.True(int.Parse(Text("GameUIController/GameOver/gameOverScoreTF")) >= Score());
         Assert.Contains("[scene Menu]", Run("back"));
         Assert.Equal(80, DataHolder.GetUserCurrentCar().HP);           // the wear race.end answered
-        Assert.Equal(10000 + prize, DataHolder.GetCoin());
+        Assert.Equal(30000 + prize, DataHolder.GetCoin());
     }
 
     [Fact]
@@ -384,7 +392,7 @@ public class JobTests : IClassFixture<GameHost>, IDisposable
         Assert.True(Km() >= 1f);
         Assert.Contains("MissionWin/continueBtn", Screen());
         Assert.Contains(102, DataHolder.GetMissionInfo().OpenStageList);   // mission.end opened the next stage
-        Assert.True(DataHolder.GetCoin() >= 10200);
+        Assert.True(DataHolder.GetCoin() >= 30200);
 
         Assert.Contains("[scene Mission]", Run("ok"));
         Assert.Equal(("2", "unComplete", "startButton"), (Sprite("MissionUI/missionIndex"), Sprite("MissionUI/passFlag"), Sprite("MissionUI/startButton")));
