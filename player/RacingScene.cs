@@ -7,7 +7,9 @@
 //                    SpawnGasStation
 //   Racing/Player    the car's root: CharacterController, PlayerInput, PlayerCollider, children Magnet,
 //                    Cheating and PoolCollider; PlayerConfig places car 1-7, hero 1-5 and the effects on it
-// Art and sound are blank placeholders. No physics here: the trigger scripts sit where they would, inert.
+// Art and sound are blank placeholders. The triggers are boxes of plain sizes (the engine stand-in's trigger pass
+// meets them): the player's car, its Magnet and Cheating ahead and PoolCollider behind it across the lanes, the
+// items at their spawn sizes, an NPC car's body, the sight ahead of it and its two sides.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -177,9 +179,9 @@ public static partial class Scenes
             go.AddComponent<CharacterController>();
             go.AddComponent<PlayerInput>();
             go.AddComponent<PlayerCollider>();
-            Kit.Ui<MagnetCollider>(go, PlayerConfig.goName4Magnet);
-            Kit.Ui<CheatingCollider>(go, PlayerConfig.goName4Cheating);
-            Kit.Ui<PoolCollider>(go, "PoolCollider").transform.localPosition = new Vector3(0f, 0f, -10f);
+            Trigger(Kit.Ui<MagnetCollider>(go, PlayerConfig.goName4Magnet), new Vector3(0f, 0f, 10f), new Vector3(14f, 2f, 20f));
+            Trigger(Kit.Ui<CheatingCollider>(go, PlayerConfig.goName4Cheating), new Vector3(0f, 0f, 10f), new Vector3(14f, 2f, 20f));
+            Trigger(Kit.Ui<PoolCollider>(go, "PoolCollider"), Vector3.zero, new Vector3(14f, 4f, 4f)).transform.localPosition = new Vector3(0f, 0f, -10f);
             return go;
         }
 
@@ -222,7 +224,9 @@ public static partial class Scenes
                 pairs.Add(Pool("npc" + i, 5, NpcCar(typeof(PoolMove), "npc" + i, null)));
             pairs.Add(Pool("tanker", 2, NpcCar(typeof(PoolPropMove), "tanker", typeof(PropCarTanker))));
             pairs.Add(Pool("cashcar", 2, NpcCar(typeof(PoolPropMove), "cashcar", typeof(PropCarCash))));
-            pairs.Add(Pool("gas", 2, Item("gas", true, typeof(PoolItemBase), typeof(PropGasStation))));
+            GameObject gas = Item("gas", true, typeof(PoolItemBase), typeof(PropGasStation));
+            gas.GetComponent<BoxCollider>().size = new Vector3(15f, 2f, 20f);     // across the road, as it spawns
+            pairs.Add(Pool("gas", 2, gas));
             GameObject go = Kit.Go(null, "PoolManager");
             go.AddComponent<PoolManager>().rawPairs = pairs;
             return go;
@@ -301,14 +305,28 @@ public static partial class Scenes
             body.layer = LayerMask.NameToLayer("Npc");
             body.AddComponent<BoxCollider>().size = new Vector3(2f, 1.5f, 4f);
             if (prop != null)
-                Item("prop", false, prop).transform.SetParent(body.transform, false);
+            {
+                GameObject item = Item("prop", false, prop);
+                item.GetComponent<BoxCollider>().size = new Vector3(2f, 1.5f, 4f);
+                item.transform.SetParent(body.transform, false);
+            }
             var m = (PoolMove)go.AddComponent(move);
             m.wheels = new Transform[0];
             m.propCol = body.AddComponent<PropNpcCar>();
-            m.foreCol = Kit.Ui<NpcForeCollider>(go, "fore");
-            m.leftCol = Kit.Ui<NpcSideCollider>(go, "left");
-            m.rightCol = Kit.Ui<NpcSideCollider>(go, "right");
+            m.foreCol = Trigger(Kit.Ui<NpcForeCollider>(go, "fore"), new Vector3(0f, 0f, 5f), new Vector3(2f, 2f, 4f));
+            m.leftCol = Trigger(Kit.Ui<NpcSideCollider>(go, "left"), new Vector3(-2.5f, 0f, 0f), new Vector3(2f, 2f, 6f));
+            m.rightCol = Trigger(Kit.Ui<NpcSideCollider>(go, "right"), new Vector3(2.5f, 0f, 0f), new Vector3(2f, 2f, 6f));
             return go;
+        }
+
+        // A trigger box on the script's object.
+        static T Trigger<T>(T script, Vector3 center, Vector3 size) where T : Component
+        {
+            BoxCollider box = script.gameObject.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.center = center;
+            box.size = size;
+            return script;
         }
 
         static GameObject Fly(string name)

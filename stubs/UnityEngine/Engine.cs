@@ -10,9 +10,9 @@
 //                                        Instantiate(prefab) makes a live copy. A scene build may call
 //                                        Resources.Load to give a script's field a prefab.
 //   Engine.LoadFirstScene(name)          same as Application.LoadLevel, done at once
-//   Engine.Step()                        one frame: input edges, next-frame callbacks, Start, Update, coroutines,
-//                                        Invoke, LateUpdate, end-of-frame coroutines, destroy queue, level
-//                                        loading; Time advances by FrameTime first
+//   Engine.Step()                        one frame: input edges, next-frame callbacks, Start, triggers, Update,
+//                                        coroutines, Invoke, LateUpdate, end-of-frame coroutines, destroy queue,
+//                                        level loading; Time advances by FrameTime first
 //   Engine.Run(seconds)                  frames for that much simulated time
 //   Engine.Pending                       WWW requests, AsyncOperations and next-frame SDK callbacks not done yet
 //                                        (a request stays pending until the frame that resumes its waiters)
@@ -154,6 +154,7 @@ namespace UnityEngine
                         Send(mb, "Start");
                     }
                 }
+                Physics.Step();
                 // a script switched on during this pass updates from the next frame on
                 foreach (MonoBehaviour mb in scripts.FindAll(mb => Runs(mb) && mb.started))
                 {
@@ -467,7 +468,7 @@ namespace UnityEngine
                 Guard(() => m.Invoke(mb, null));
         }
 
-        static void Guard(Action call)
+        internal static void Guard(Action call)
         {
             try
             {

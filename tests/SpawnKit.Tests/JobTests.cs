@@ -411,22 +411,50 @@ public class JobTests : IClassFixture<GameHost>, IDisposable
         Assert.NotEmpty(coins);
         Assert.All(coins, c => Assert.True(c.transform.position.z > car.position.z));
         float[] tracks = Engine.Objects.Where(go => go.name.StartsWith("track")).Select(go => go.transform.position.z).ToArray();
+        int pool = Engine.Objects.Count(go => go.name.StartsWith("coin["));
 
-        Run("wait 10");
-        // no physics engine: what fell behind the car's pool trigger leaves it, and the engine would tell the trigger
-        float left = trigger.position.z, at = car.position.z;
-        GameObject[] behind = Pooled("coin").Where(c => c.transform.position.z < left).ToArray();
-        Assert.NotEmpty(behind);
-        foreach (GameObject c in behind)
-            trigger.gameObject.SendMessage("OnTriggerExit", c.GetComponent<Collider>());
-        Assert.All(behind, c => Assert.Equal(-100f, c.transform.position.y));
-        Assert.DoesNotContain(Pooled("coin"), behind.Contains);
+        Run("left", "wait 5", "right", "wait 5");
+        // what fell behind the car left its pool trigger and was recycled: no coin or NPC car stays back there
+        float back = trigger.position.z - 5f;
+        Assert.DoesNotContain(Pooled("coin").Concat(Pooled("npc")), c => c.transform.position.z < back);
+        Assert.All(coins, c => Assert.True(c.transform.position.z > back || c.transform.position.y == -100f));
 
-        Run("wait 10");                                  // the spawners take the recycled coins again, further on
-        Assert.Contains(Pooled("coin"), c => behind.Contains(c) && c.transform.position.z > at);
+        float at = car.position.z;
+        for (int i = 0; i < 20 && !Pooled("coin").Any(c => c.transform.position.z > at); i++)
+            Run("wait 1");                               // further on, the spawners place coins of the same pool
+        Assert.Contains(Pooled("coin"), c => c.transform.position.z > at);
+        Assert.Equal(pool, Engine.Objects.Count(go => go.name.StartsWith("coin[")));
         float[] now = Engine.Objects.Where(go => go.name.StartsWith("track")).Select(go => go.transform.position.z).ToArray();
         Assert.Equal(tracks.Length, now.Length);        // the same pieces of track, moved ahead
         Assert.True(now.Min() > tracks.Max(), string.Join(" ", tracks) + " / " + string.Join(" ", now) + " car " + car.position.z);
+    }
+
+    [Fact]
+    public void Job19_CoinsOnTheRoadReachTheHudAndACrashCostsOilOrTheShield()
+    {
+        ToMenu();
+        ToRace();
+        for (int i = 0; i < 20 && Text("GameUIController/coinTF") == "0"; i++)
+            Run(i % 4 == 1 ? "left" : i % 4 == 3 ? "right" : "wait 0", "wait 1");
+        Assert.NotEqual("0", Text("GameUIController/coinTF"));
+
+        // an NPC car just ahead in the nearest lane, met at speed with no sprint or fury on
+        PlayerCache cache = PlayerCache.instance;
+        for (int i = 0; i < 20 && (cache.shieldFlag || cache.furyFlag || Speed() < 200); i++)
+            Run("wait 0.5");
+        Transform car = GameObject.Find("Player").transform;
+        GameObject npc = SpawnKit.PoolManager.instance.LoadObject("npc1");
+        npc.transform.position = new Vector3(Mathf.Round(car.position.x / 2.5f) * 2.5f, 0f, car.position.z + 15f);
+        npc.GetComponent<SpawnKit.PoolItemBase>().SetActive(true);
+        float oil = Bar("GameUIController/oilBar"), speed = Speed();
+        int shields = cache.shieldTimes;
+        Run("wait 1");
+        Assert.True(shields > 0 ? cache.shieldTimes == shields - 1 : Bar("GameUIController/oilBar") < oil - 0.08f && Speed() < speed / 2);
+    }
+
+    static float Speed()
+    {
+        return float.Parse(Text("GameUIController/speedTF").Replace("km/h", string.Empty));
     }
 
     static GameObject[] Pooled(string key)

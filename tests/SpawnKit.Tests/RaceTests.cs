@@ -1,6 +1,7 @@
 // Rules of a race: PlayerCache's speeds and rates, the mission goals (MissionEvalPair, MissionConditionTile's
 // text), MissionCalcPrize through mission races, and the pickups' HitItem and the colliders' trigger handlers
-// (job 19) in a running score race (no physics engine here: the test calls OnTriggerEnter/Exit as the engine would).
+// in a running score race on an emptied road, for what a race does not reliably meet: the test places the items
+// and calls OnTriggerEnter/Exit at once, as the engine's trigger pass would.
 // The races run the player's Racing scene against the game server stand-in (GameHost), on a role made for the test.
 using System;
 using System.Collections.Generic;
@@ -50,6 +51,20 @@ public class RaceTests : IClassFixture<GameHost>
         Drive(5f);
         Assert.False(PlayerCache.instance.gamePause);
         return PlayerController.instance;
+    }
+
+    // Stops the spawners and recycles what they placed, so the test's own items are the only ones met; NPC cars
+    // drive on past the last track placed.
+    static void EmptyRoad()
+    {
+        SpawnManager.instance.StopAllCoroutines();
+        SpawnTrack.instance.LastLen = float.MaxValue;
+        foreach (GameObject go in Engine.Objects)
+        {
+            PoolItemBase item = go.GetComponent<PoolItemBase>();
+            if (item != null && item.activeFlag && (item is PoolMove || go.GetComponentInChildren<PropItemBase>() != null))
+                item.SetActive(false);
+        }
     }
 
     static GameObject Pooled(string key, float dz, float x = 0f)
@@ -229,6 +244,7 @@ public class RaceTests : IClassFixture<GameHost>
     {
         NewRole();
         PlayerController pc = StartRace(0);
+        EmptyRoad();
         PlayerCollider player = pc.playerTf.GetComponent<PlayerCollider>();
         Collider playerCol = pc.playerTf.GetComponent<Collider>();
         PlayerCache cache = PlayerCache.instance;
@@ -270,7 +286,7 @@ public class RaceTests : IClassFixture<GameHost>
         Engine.Step();
         Assert.True(cache.nowSpeed < speed * 0.3f);
 
-        // in fury a crash scores and costs no oil
+        // in fury a crash scores and costs no oil; at its end a shockwave bounces the NPC cars around
         Drive(2f);
         Trigger("OnTriggerEnter", player, Prop<PropFury>("fury", 2f));
         Assert.True(cache.furyFlag);
@@ -280,8 +296,11 @@ public class RaceTests : IClassFixture<GameHost>
         Trigger("OnTriggerEnter", car.propCol, playerCol);
         Assert.Equal(score + 2, cache.score, 3);                      // scorePerCar
         Assert.Equal(oil, cache.oilRate);
-        Drive(5.5f);
+        Drive(4.5f);
+        PoolMove near = Pooled("npc4", 45f, 5f).GetComponent<PoolMove>();
+        Drive(1f);
         Assert.False(cache.furyFlag);                                 // furySeconds 5
+        Assert.True(near.activeFlag && near.playerCrushFlag);
     }
 
     [Fact]
@@ -289,6 +308,7 @@ public class RaceTests : IClassFixture<GameHost>
     {
         NewRole();
         PlayerController pc = StartRace(0);
+        EmptyRoad();
         PlayerCache cache = PlayerCache.instance;
         MagnetCollider magnet = pc.playerTf.Find("Magnet").GetComponent<MagnetCollider>();
         Trigger("OnTriggerEnter", pc.playerTf.GetComponent<PlayerCollider>(), Prop<PropMagnet>("magnet", 2f));
@@ -300,14 +320,13 @@ public class RaceTests : IClassFixture<GameHost>
         Assert.True(ahead.absorbFlag);
         Assert.False(behind.absorbFlag);
         Assert.False(shield.absorbFlag);                              // props only while enableProp
+        magnet.enableProp = true;                                     // as a sprint sets it
+        Trigger("OnTriggerEnter", magnet, shield);
+        Assert.True(shield.absorbFlag);
         float coin = cache.coin;
         Drive(1f);
         Assert.Equal(coin + 1, cache.coin);                           // pulled in and taken once
         Assert.False(ahead.GetComponent<PoolItemBase>().activeFlag);
-        magnet.enableProp = true;                                     // as a sprint sets it
-        shield.transform.position = pc.playerTf.position + new Vector3(0f, 0f, 8f);
-        Trigger("OnTriggerEnter", magnet, shield);
-        Assert.True(shield.absorbFlag);
 
         CheatingCollider cheating = pc.playerTf.Find("Cheating").GetComponent<CheatingCollider>();
         PoolMove car = Pooled("npc1", 4f, 2.5f).GetComponent<PoolMove>();
@@ -334,6 +353,7 @@ public class RaceTests : IClassFixture<GameHost>
         NewRole();
         DataHolder.Instance().LoadMaxPrice(50);
         PlayerController pc = StartRace(0);
+        EmptyRoad();
         PlayerCache cache = PlayerCache.instance;
 
         pc.HitGasButton();                                            // full: free nitro with fury
