@@ -110,7 +110,7 @@ namespace UnityEngine
             foreach (Collider c in Active())
             {
                 // the box's nearest point to the sphere's centre
-                Vector3 min = c.Center - c.Size * 0.5f, max = c.Center + c.Size * 0.5f;
+                Vector3 min = Min(c), max = Max(c);
                 var near = new Vector3(Mathf.Clamp(position.x, min.x, max.x), Mathf.Clamp(position.y, min.y, max.y),
                     Mathf.Clamp(position.z, min.z, max.z));
                 if ((layerMask & (1 << c.gameObject.layer)) != 0 && Vector3.SqrMagnitude(near - position) <= radius * radius)
@@ -128,6 +128,16 @@ namespace UnityEngine
                     list.AddRange(go.GetComponents<Collider>());
             }
             return list;
+        }
+
+        static Vector3 Min(Collider c)
+        {
+            return c.Center - c.Size * 0.5f;
+        }
+
+        static Vector3 Max(Collider c)
+        {
+            return c.Center + c.Size * 0.5f;
         }
 
         static bool Live(Collider c)
@@ -150,21 +160,18 @@ namespace UnityEngine
         internal static void Step()
         {
             List<Collider> cols = Active();
-            var bodies = cols.ConvertAll(Body);
+            List<GameObject> bodies = cols.ConvertAll(Body);
+            List<Vector3> mins = cols.ConvertAll(Min), maxs = cols.ConvertAll(Max);
             var now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < cols.Count; i++)
             {
-                Collider a = cols[i];
-                Vector3 amin = a.Center - a.Size * 0.5f, amax = a.Center + a.Size * 0.5f;
                 for (int j = i + 1; j < cols.Count; j++)
                 {
-                    Collider b = cols[j];
-                    if (!(a.isTrigger || b.isTrigger) || bodies[i] == bodies[j] && bodies[i] != null
-                        || bodies[i] == null && bodies[j] == null)
+                    if (!(cols[i].isTrigger || cols[j].isTrigger) || bodies[i] == bodies[j])
                         continue;
-                    Vector3 bmin = b.Center - b.Size * 0.5f, bmax = b.Center + b.Size * 0.5f;
+                    Vector3 amin = mins[i], amax = maxs[i], bmin = mins[j], bmax = maxs[j];
                     if (amin.x < bmax.x && bmin.x < amax.x && amin.y < bmax.y && bmin.y < amax.y && amin.z < bmax.z && bmin.z < amax.z)
-                        now.Add((a, b));
+                        now.Add((cols[i], cols[j]));
                 }
             }
             HashSet<(Collider, Collider)> before = contacts;

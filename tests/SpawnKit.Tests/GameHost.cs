@@ -134,6 +134,11 @@ public static class Play
         return float.Parse(Text("GameUIController/distanceTF").Replace("km", string.Empty), System.Globalization.CultureInfo.InvariantCulture);
     }
 
+    public static float Speed()
+    {
+        return float.Parse(Text("GameUIController/speedTF").Replace("km/h", string.Empty));
+    }
+
     public static string Run(params string[] commands)
     {
         return string.Concat(commands.Select(Program.Execute));

@@ -452,11 +452,6 @@ public class JobTests : IClassFixture<GameHost>, IDisposable
         Assert.True(shields > 0 ? cache.shieldTimes == shields - 1 : Bar("GameUIController/oilBar") < oil - 0.08f && Speed() < speed / 2);
     }
 
-    static float Speed()
-    {
-        return float.Parse(Text("GameUIController/speedTF").Replace("km/h", string.Empty));
-    }
-
     static GameObject[] Pooled(string key)
     {
         return Engine.Objects.Where(go => go.name.StartsWith(key) && go.name.Contains("[")
