@@ -364,7 +364,10 @@ public class JobTests : IClassFixture<GameHost>, IDisposable
 
         Run("ok", "wait 1");        // nitro
         Assert.True(Bar("GameUIController/gasBar") < 0.9f);
-        Run("wait 8", "ok");        // after the 8 s boost, the tank refills slowly: a full one for diamonds
+        Run("wait 8");              // after the 8 s boost, the tank refills slowly: a full one for diamonds
+        for (int i = 0; i < 20 && (PlayerCache.instance.forceSprintFlag || PlayerCache.instance.furyFlag); i++)
+            Run("wait 0.5");        // a sprint or fury taken on the road holds the button
+        Run("ok");
         Assert.Equal("氮气不足了，是否花费50钻石立即补满并使用？", Text("confirm(Clone)/messageTF"));
         Run("ok");
         Assert.Equal(50, DataHolder.GetDiamond());
