@@ -10,5 +10,5 @@ dotnet build "$here/player/Player.csproj" -nologo -v q >/dev/null
 dotnet "$here/stubs/GameServer/bin/Debug/net10.0/GameServer.dll" "$port" > gameserver.log &
 server=$!
 trap 'kill $server 2>/dev/null' EXIT
-for i in $(seq 50); do (echo > /dev/tcp/127.0.0.1/$port) 2>/dev/null && break; sleep 0.2; done
+for i in $(seq 50); do grep -q "game server stand-in on" gameserver.log && break; sleep 0.2; done
 SPAWNKIT_API=http://127.0.0.1:$port dotnet "$here/player/bin/Debug/net10.0/Player.dll" "$@"

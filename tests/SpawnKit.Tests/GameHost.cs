@@ -25,19 +25,11 @@ public sealed class GameHost : IDisposable
         psi.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "GameServer.dll"));
         psi.ArgumentList.Add(port.ToString());
         server = Process.Start(psi);
-        server.OutputDataReceived += (s, e) => { };     // one line per request: read and dropped
+        var up = new ManualResetEventSlim();
+        // the first line says it listens (or, with no data, that it has exited); then one line per request: read and dropped
+        server.OutputDataReceived += (s, e) => up.Set();
         server.BeginOutputReadLine();
-        for (DateTime until = DateTime.UtcNow.AddSeconds(20); ; Thread.Sleep(50))
-        {
-            try
-            {
-                using (new TcpClient("127.0.0.1", port))
-                    break;
-            }
-            catch (SocketException) when (DateTime.UtcNow < until && !server.HasExited)
-            {
-            }
-        }
+        up.Wait(TimeSpan.FromSeconds(20));
         string api = "http://127.0.0.1:" + port;
         Environment.SetEnvironmentVariable("SPAWNKIT_API", api);
         // GlobalCache takes SPAWNKIT_API when first used; another test class may have used it before this server
