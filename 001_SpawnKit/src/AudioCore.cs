@@ -127,7 +127,8 @@ public class AudioCore : MonoBehaviour {
 
   AudioSource GetSource(string key, Transform target) {
     if (!target) {
-      target = rootTarget;
+      SoundPair own = GetPair(key);
+      target = (own != null && own.target) ? own.target : rootTarget;
     }
 
     key = EnsureKey(key);
