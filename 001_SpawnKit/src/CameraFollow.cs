@@ -51,8 +51,9 @@ public class CameraFollow : MonoBehaviour {
 
   public void Shake() {
     StartCoroutine(UpdateShake());
-    // 停止加速拉伸
+    // 停止加速拉伸，恢复固定距离
     StopCoroutine("UpdateSpeedUp");
+    distance = distanceFixed;
   }
 
   public void SpeedUp() {
@@ -96,7 +97,7 @@ public class CameraFollow : MonoBehaviour {
     Vector3 pos = Vector3.zero;
     while (count <= shakeTime) {
       count += 1 * Time.smoothDeltaTime;
-      pos.x = srcCam.position.x + side + UnityEngine.Random.Range(shakeRangeLeft, shakeRangeRight);
+      pos.x = target.position.x + side + UnityEngine.Random.Range(shakeRangeLeft, shakeRangeRight);
       pos.y = target.position.y + height + UnityEngine.Random.Range(shakeRangeDown, shakeRangeUp);
       pos.z = target.position.z + distance;
       srcCam.position = pos;

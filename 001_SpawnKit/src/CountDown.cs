@@ -27,6 +27,8 @@ public class CountDown
         if (count > 0)
         {
             _curCountdown = count;
+            _curTimer = 0;
+            _isFirst = true;
         }
     }
 

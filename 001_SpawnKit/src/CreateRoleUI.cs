@@ -124,6 +124,7 @@ public class CreateRoleUI : BaseUI {
 			childIndex = selectTileIndex - (currentPage-1) * PAGE_SIZE;
 			RenderHeroTiles();
 			UpdateFocusMenu();
+			return;
 		}else if( childIndex < 0 ){
 			if( currentPage <=1 )
 				return;
@@ -132,6 +133,7 @@ public class CreateRoleUI : BaseUI {
 			childIndex = selectTileIndex - (currentPage-1) * PAGE_SIZE;
 			RenderHeroTiles();
 			UpdateFocusMenu();
+			return;
 		}
 
 		Vector3 point = Vector3.zero;

@@ -48,6 +48,9 @@ public class MatStore : MonoBehaviour {
     void OnDestroy()
     {
         if (shaderList != null) {
+            for (int i = 0; i < shaderList.Count; ++i) {
+                Destroy(shaderList[i].m_mat);
+            }
             shaderList.Clear();
         }
     }

@@ -20,8 +20,7 @@ public class MissionUI : BaseUI {
     public GameObject[] backgrounds;
 
     /// <summary>
-    /// Stage number on screen, from 1 to 8. It stays -1 until InitData copies saved progress into
-    /// it.
+    /// Stage number on screen, from 1 to 8. It stays -1 until InitData sets it from saved progress.
     /// </summary>
     int currentMissionIndex = -1;
 
@@ -138,14 +137,11 @@ public class MissionUI : BaseUI {
         int mapId = DataHolder.getMissionMapId();
         int curStage = DataHolder.GetMissionIndex (mapId);
         
-        // A saved stage above 8 restarts the picker at 1. A value of -1 leaves the index
-        // unchanged.
-        if (curStage != -1) {
-            if (curStage > 8) {
-                currentMissionIndex = 1;
-            }else{
-                currentMissionIndex = curStage;
-            }
+        // A saved stage above 8, or -1 for a map with no recorded stage, starts the picker at 1.
+        if (curStage == -1 || curStage > 8) {
+            currentMissionIndex = 1;
+        }else{
+            currentMissionIndex = curStage;
         }
         
         mapName.spriteName = "mapname_" + mapId;

@@ -1675,6 +1675,7 @@ public class PlayerController : MonoBehaviour
 			carAccSpeed *= carHpBuff / 100f;
 			carMaxSpeed *= carHpBuff / 100f;
 			carMaxDistance *= carHpBuff / 100f;
+			costOilStep = -config.costOilDistance * 100 / carMaxDistance;
 		}
 	}
 	
@@ -2292,7 +2293,7 @@ public class PlayerController : MonoBehaviour
 			PelreBex.Data.Transfer.StaticMissionItem curMission = UnityFrame.Cache.StaticCache.Instance.GetMissionStage(stageId);
 			foreach (var prize in curMission.PrizeList) {
 				if (prize.PrizeType == 2) {
-					cache.coinPrize = prize.PrizeValue;
+					cache.coinPrize = coin + prize.PrizeValue;
 					coin += prize.PrizeValue;
 				}
 				else if (prize.PrizeType == 1) {
@@ -2477,7 +2478,7 @@ public class PlayerController : MonoBehaviour
 		string extend = UnityFrame.Cache.GlobalCache.Instance.Session.rid.ToString("N");
 		UnityFrame.AndroidApi.DorviNixApi.Pay(out sdkError, DataHolder.Instance().SDKDiamondWareIdx, billId, url, extend, "PlayerController", "PostPay");
 		if (!string.IsNullOrEmpty(sdkError)) {
-			Components.Alert.Show(gameObject.transform.parent, sdkError, null, "UI", Components.Alert.TYPE.WARN);
+			Components.Alert.Show(gameObject.transform.parent, sdkError, GasCashCancel, "UI", Components.Alert.TYPE.WARN);
 		}
 		
 		payingFlag = true;

@@ -709,10 +709,10 @@ public class PlayerInput : MonoBehaviour
         moveDir.z = PlayerCache.instance.realSpeed * cfs;
 
         // 计算下一帧车体是否离地
-        if (tfCc.position.y <= 0.1f && goCc.isGrounded)
+        if (tfCc.position.y <= 0.1f && goCc.isGrounded && moveDir.y <= 0f)
         {
-            // On the ground, vertical motion is reset, so gravity does not build up while driving
-            // and the last jump's value is dropped. In the air, moveDir.y keeps shrinking by
+            // On the ground, vertical motion is reset, so gravity does not build up while driving;
+            // a jump that has just set it rising is kept. In the air, moveDir.y keeps shrinking by
             // gravity * deltaTime every frame, so the fall speeds up.
             moveDir.y = 0f;
         }

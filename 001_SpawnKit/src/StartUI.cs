@@ -349,7 +349,7 @@ public class StartUI : BaseUI
 	public override void keyDownHandle()
 	{
         base.keyDownHandle();
-        if (RankList.RankList == null || RankList.RankList.Count <= 0)
+        if (RankList == null || RankList.RankList == null || RankList.RankList.Count <= 0)
         {
             return;
         }
@@ -436,7 +436,7 @@ public class StartUI : BaseUI
     public override void keyUpHandle()
     {
         base.keyUpHandle();
-        if(RankList.RankList == null || RankList.RankList.Count <= 0)
+        if(RankList == null || RankList.RankList == null || RankList.RankList.Count <= 0)
         {
             return;
         }

@@ -318,6 +318,7 @@ namespace GameServer
                 return Fail<DTOScoreRaceEnd>(EnumMessageCode.BaseMissRace);
             }
             AddAsset(r, (int)EnumAssetType.Coin, Math.Max(IntArg(form, "coin"), 0));
+            AddAsset(r, (int)EnumAssetType.Diamond, Math.Max(IntArg(form, "diamond"), 0));
             _scores.Add(Tuple.Create(r, Math.Max(IntArg(form, "score"), 0), DateTime.Now));
             var car = Wear(r);
             return Ok(new DTOScoreRaceEnd { AssetList = AssetList(r), CarInfo = car });

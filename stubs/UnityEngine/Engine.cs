@@ -417,7 +417,12 @@ namespace UnityEngine
             var go = obj as GameObject;
             if (go == null)
             {
-                var comp = (Component)obj;
+                var comp = obj as Component;
+                if (comp == null)
+                {
+                    obj.destroyed = true;   // a material or other asset: nothing in the scene holds it
+                    return;
+                }
                 if (comp.go.activeInHierarchy)
                     Deactivated(comp);
                 DestroyComponent(comp);

@@ -140,5 +140,9 @@ namespace UnityEngine
         {
             get { return null; }
         }
+
+        public void Unload(bool unloadAllLoadedObjects)
+        {
+        }
     }
 }

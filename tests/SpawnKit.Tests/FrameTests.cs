@@ -1,5 +1,5 @@
 // Rules of the UnityFrame layer: RandomUtil, HttpUtil/CommonHttpArgs, RBHttpClient's signature and wire,
-// StaticCache's lookups and message texts.
+// StaticCache's lookups and message texts, the singleton rigs.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -143,6 +143,37 @@ public class FrameTests
         Assert.Equal((int)EnumMessageCode.DataFormartError, failed.MsgCode);
         Assert.False(string.IsNullOrEmpty(failed.LocalState));
         Assert.Equal("数据格式错误\n" + failed.LocalState, StaticCache.Instance.GetMessageText(failed));
+        bool handled = false;                                             // raw bytes: no handler runs on an error
+        Drive(down.RequestBytes(b => handled = true, t => handled = true));
+        Assert.False(handled);
+    }
+
+    // Its construction waits, at most a second, for a second one to begin, as two first readers at once would.
+    class Slow
+    {
+        public static int made;
+
+        public Slow()
+        {
+            Interlocked.Increment(ref made);
+            SpinWait.SpinUntil(() => made > 1, 1000);
+        }
+    }
+
+    [Fact]
+    public void SingletonRigs_MakeOneInstanceWhenTwoThreadsAskFirst()
+    {
+        foreach (Func<Slow> rig in new Func<Slow>[] { () => SingletonRig<Slow>.Instance, () => SingletonXRig<Slow>.Instance(() => new Slow()) })
+        {
+            Slow.made = 0;
+            Slow first = null;
+            var other = new Thread(() => first = rig());
+            other.Start();
+            Slow second = rig();
+            other.Join();
+            Assert.Equal(1, Slow.made);
+            Assert.Same(first, second);
+        }
     }
 
     [Fact]

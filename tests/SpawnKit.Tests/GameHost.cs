@@ -165,8 +165,8 @@ public static class Play
     }
 
     // A score race the role drives on the server through the game's own calls (the race start and end the
-    // Racing scene makes): it wears the car and reports the score and coins. The screens see it after Boot.
-    public static void ServerRace(int score, int coin)
+    // Racing scene makes): it wears the car and reports the score, coins and diamonds. The screens see it after Boot.
+    public static void ServerRace(int score, int coin, int diamond = 0)
     {
         Host host = new GameObject("host").AddComponent<Host>();
         Guid race = Guid.Empty;
@@ -174,7 +174,7 @@ public static class Play
         Run("wait 0");
         Assert.NotEqual(Guid.Empty, race);
         int code = -1;
-        RBHttpFacade.ScoreRaceEnd(host, d => code = d.MsgCode, race, score, coin, 0, string.Empty);
+        RBHttpFacade.ScoreRaceEnd(host, d => code = d.MsgCode, race, score, coin, diamond, string.Empty);
         Run("wait 0");
         Assert.Equal(0, code);
         UnityEngine.Object.Destroy(host.gameObject);

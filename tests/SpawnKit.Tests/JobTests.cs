@@ -229,7 +229,12 @@ public class JobTests : IClassFixture<GameHost>, IDisposable
         OtherPlayers(11, 1000000);
         ToMenu();
         ServerRace(7, 0);
-        Run("ok");
+        Input.Press(KeyCode.Return);        // the lobby opens; the page keys come before its rank list
+        Engine.Step();
+        StartUI lobby = Ui<StartUI>("StartPanel");
+        lobby.keyDownHandle();
+        lobby.keyUpHandle();
+        Run("wait 0");
         Assert.Equal("7", Text("StartPanel/myTodayRank"));
         Assert.Equal("7", Text("StartPanel/myWeekRank"));
         Assert.Equal("1", Text("StartPanel/listContainer/RankTile(Clone)/RankTF"));
@@ -270,13 +275,22 @@ public class JobTests : IClassFixture<GameHost>, IDisposable
         string screen = Screen();
         Assert.DoesNotContain("confirm(Clone)", screen);
         Assert.Contains("focus: recommendCar(Clone)/", screen);
+
+        // no later car to offer: going on from the hero offer closes it before the caller goes on
+        DataHolder.GetUserDetailInfo().CarList.AddRange(UnityFrame.Cache.StaticCache.Instance.Data.CarList
+            .Where(c => DataHolder.getCarByNo(c.CarNo) == null).Select(c => new DTOCarItem { CarNo = c.CarNo }));
+        bool heroShown = true;
+        Components.Recommend.checkIfHasRecommend(Ui<StartUI>("StartPanel").transform.parent, () => heroShown = Components.Recommend.isShowHero(), null);
+        Assert.Contains("recommend(Clone)/tip", Screen());
+        Run("down", "ok");
+        Assert.False(heroShown);
     }
 
     [Fact]
     public void Job13_RepairPromptThenLoading2IntoRacing()
     {
         ToMenu();
-        ServerRace(0, 0);
+        ServerRace(0, 0, 5);        // a race's diamond prize reaches the server
         ServerRace(0, 0);           // HP 60: the car runs at 70%
         Boot();
         Run("ok", "ok", "down", "ok", "down", "ok");
@@ -302,7 +316,7 @@ public class JobTests : IClassFixture<GameHost>, IDisposable
         Assert.Equal(values.OrderBy(v => v), values);
         Assert.Equal("100%", racing.text);              // and Racing's panel closes at 100
         Assert.Equal(100, DataHolder.GetUserCurrentCar().HP);
-        Assert.Equal(92, DataHolder.GetDiamond());
+        Assert.Equal(97, DataHolder.GetDiamond());          // 100 + 5 - 8
     }
 
     [Fact]

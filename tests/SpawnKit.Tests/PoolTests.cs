@@ -73,7 +73,10 @@ public class PoolTests
 
         var live = new GameObject("track");
         pool.PushObject("track", live);
+        pool.PushObject("track", new GameObject("track"));
         Assert.Same(live, pool.LoadObject("track"));
+        pool.ClearObjects("track");                            // cleared after a pick: empty, from its start
+        Assert.Null(pool.LoadObject("track"));
         Assert.Throws<Exception>(() => pool.LoadObject("none"));
     }
 

@@ -191,12 +191,12 @@ public class RaceTests : IClassFixture<GameHost>
 
         int before = WinStage101();
         int runCoins = Convert.ToInt32(cache.score / perScore);      // a level 1 hero has no coin buff
-        Assert.Equal(200, cache.coinPrize);                           // stage 101's prize, shown on the win dialog
+        Assert.Equal(runCoins + 200, cache.coinPrize);                // the run's coins and stage 101's prize, shown on the win dialog
         Assert.Equal(0, cache.diamondPrize);
         Assert.Equal(before + runCoins + 200, DataHolder.GetCoin());
         Assert.Equal(2, DataHolder.GetMissionIndex(1));               // the server opened 102
         Drive(1.5f);
-        Assert.Equal("200", MissionWinUI.Static.coinTF.text);
+        Assert.Equal((runCoins + 200).ToString(), MissionWinUI.Static.coinTF.text);
 
         before = WinStage101();                                       // again: no longer the furthest stage
         runCoins = Convert.ToInt32(cache.score / perScore);
@@ -250,6 +250,10 @@ public class RaceTests : IClassFixture<GameHost>
         PlayerCache cache = PlayerCache.instance;
         GameObject magnet = pc.playerTf.Find("Magnet").gameObject;
 
+        Trigger("OnTriggerExit", Prop<PropRamp>("ramp", 0f), player);  // leaving a ramp in its lane, the car jumps
+        Drive(0.1f);
+        Assert.True(pc.playerTf.position.y > 0.1f);
+
         Trigger("OnTriggerEnter", player, Prop<PropMagnet>("magnet", 2f));
         Assert.True(magnet.activeSelf);
         Assert.False(magnet.GetComponent<MagnetCollider>().enableProp);
@@ -277,14 +281,20 @@ public class RaceTests : IClassFixture<GameHost>
         Assert.False(car.activeFlag);
         Assert.Equal(oil, cache.oilRate);
 
-        // unshielded: the car bounces, oil drops by 10 and the speed falls to a fifth
+        // unshielded: the car bounces, oil drops by 10 and the speed falls to a fifth; the camera shakes, and a
+        // speed-up's zoom it cuts short ends at the fixed distance
+        CameraFollow.instance.SpeedUp();
+        Engine.Step();
         float speed = cache.nowSpeed;
+        oil = cache.oilRate;
         car = Pooled("npc2", 3f).GetComponent<PoolMove>();
         Trigger("OnTriggerEnter", car.propCol, playerCol);
         Assert.True(car.playerCrushFlag);
         Assert.Equal(oil - 10f, cache.oilRate, 3);
         Engine.Step();
         Assert.True(cache.nowSpeed < speed * 0.3f);
+        Drive(1f);
+        Assert.Equal(CameraFollow.instance.distanceFixed, CameraFollow.instance.transform.position.z - pc.playerTf.position.z, 2);
 
         // in fury a crash scores and costs no oil; at its end a shockwave bounces the NPC cars around
         Drive(2f);
@@ -345,6 +355,24 @@ public class RaceTests : IClassFixture<GameHost>
         Assert.True(low.activeFlag);
         Assert.False(high.activeFlag);
         Assert.False(passed.activeFlag);
+    }
+
+    [Fact]
+    public void NpcCar_TouchingACarAheadStopsItThenItRegainsItsOwnScaledSpeed()
+    {
+        NewRole();
+        PlayerController pc = StartRace(0);
+        EmptyRoad();
+        pc.config.speedScale = 2f;
+        PoolMove car = Pooled("npc1", 400f, 5f).GetComponent<PoolMove>();     // 15 to 25, scaled: 30 to 50
+        PoolMove ahead = Pooled("npc2", 420f, -5f).GetComponent<PoolMove>();
+        Engine.Step();
+        Trigger("OnTriggerEnter", car.propCol, ahead.propCol);
+        Drive(10f);
+        float z = car.transform.position.z;
+        Engine.Step();
+        float own = (car.transform.position.z - z) * 60f - PlayerCache.instance.logicSpeed * 0.4f;
+        Assert.InRange(own, 29f, 49f);                                          // its start speed less 2, scaled once
     }
 
     [Fact]

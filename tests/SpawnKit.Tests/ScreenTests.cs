@@ -159,5 +159,12 @@ public class ScreenTests
         Assert.Equal("Mission2_4", ui.tree.spriteName);                  // stages 5-8 reuse the art of 1-4
         ui.keyRightHandle();
         Assert.Equal("1", ui.missionIndex.spriteName);
+
+        DataHolder.SetMissionMapId(3);                                    // no stage recorded on map 3: stage 1, locked
+        Load("Mission");
+        ui = Play.Ui<MissionUI>("MissionUI");
+        Assert.Equal("1", ui.missionIndex.spriteName);
+        Assert.Equal("[b]行驶3公里\n[-]", ui.condition.text);
+        Assert.Equal("startButton_disable", ui.startButton.spriteName);
     }
 }

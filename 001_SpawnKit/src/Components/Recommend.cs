@@ -318,6 +318,7 @@ namespace Components
             if (-1 == carNo)
             {
                 NGUITools.SetActive(UI_Prefab_Car, false);
+                NGUITools.SetActive(UI_Prefab_Hero, false);
                 if (continueCallBack != null)
                     continueCallBack();
             }
@@ -411,6 +412,10 @@ namespace Components
                 NGUITools.SetActive(UI_Prefab_Car, false);
                 if (continueCallBack != null)
                     continueCallBack();
+            }
+            else
+            {
+                Alert.Show(root, StaticCache.Instance.GetMessageText(result), InitFocusMenu, "UI", Alert.TYPE.WARN);
             }
         }
         #endregion

@@ -192,6 +192,7 @@ namespace SpawnKit{
                 Destroy(go);
             }
             pooledObjs[clsId].Clear();
+            pooledIndexes[clsId] = 0;
 		}
 		
 		// push an obj

@@ -341,8 +341,8 @@ namespace SpawnKit{
 				moveSpeed = maxSpeed = Random.Range(minMoveSpeed, maxMoveSpeed) *PlayerController.instance.config.speedScale;
 				accSpeed = minMoveSpeed;
 			}else{
-				maxSpeed = Mathf.Max(minMoveSpeed, moveSpeed - difSpeed) * PlayerController.instance.config.speedScale;
-				accSpeed = Mathf.Max(minAccSpeed, minAccSpeed - difSpeed);
+				maxSpeed = Mathf.Max(minMoveSpeed * PlayerController.instance.config.speedScale, moveSpeed - difSpeed);
+				accSpeed = Mathf.Max(minAccSpeed, accSpeed - difSpeed);
 				moveSpeed = 0;
 			}
 		}

@@ -87,6 +87,9 @@ namespace SpawnKit {
       triggerLen = 0;
       lastLen = 0;
 
+      if (null == spawnObjs) {
+        return;
+      }
       foreach (var item in spawnObjs) {
         item.Reset();
       }

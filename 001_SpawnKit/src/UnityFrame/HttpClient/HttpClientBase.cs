@@ -71,6 +71,7 @@ namespace UnityFrame.HttpClient
                 if (!string.IsNullOrEmpty(request.error))
                 {
                     PostError(request.error, null);
+                    yield break;
                 }
 
                 if (request.isDone)
@@ -98,6 +99,7 @@ namespace UnityFrame.HttpClient
                 if (!string.IsNullOrEmpty(request.error))
                 {
                     PostError(request.error, null);
+                    yield break;
                 }
 
                 if (request.isDone && (null != assetHandler))
@@ -128,6 +130,7 @@ namespace UnityFrame.HttpClient
                         if (null != request.assetBundle)
                         {
                             assetHandler(request.assetBundle.mainAsset as T);
+                            request.assetBundle.Unload(false);
                         }
                     }
                 }

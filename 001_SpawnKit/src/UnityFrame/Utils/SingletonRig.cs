@@ -11,10 +11,13 @@ namespace UnityFrame.Utils
         {
             get
             {
-                if (null == s_instnce)
+                lock (s_lockRoot)
                 {
-                    var tmp = new T();
-                    s_instnce = tmp;
+                    if (null == s_instnce)
+                    {
+                        var tmp = new T();
+                        s_instnce = tmp;
+                    }
                 }
 
                 return s_instnce;
@@ -29,10 +32,13 @@ namespace UnityFrame.Utils
 
         public static T Instance(Func<T> f)
         {
-            if (null == s_instnce)
+            lock (s_lockRoot)
             {
-                var tmp = f();
-                s_instnce = tmp;
+                if (null == s_instnce)
+                {
+                    var tmp = f();
+                    s_instnce = tmp;
+                }
             }
 
             return s_instnce;

@@ -212,6 +212,7 @@ namespace UnityFrame.HttpClient.TALLELIO
                 client.AddFormArgs("raceid", raceId.ToString());
                 client.AddFormArgs("score", prizeScore.ToString());
                 client.AddFormArgs("coin", prizeCoin.ToString());
+                client.AddFormArgs("diamond", prizeDiamond.ToString());
                 client.AddFormArgs("report", reportMap);
                 client.AddFormSign(true, true, raceId);
                 cs.StartCoroutine(client.RequestDTO(handler));
