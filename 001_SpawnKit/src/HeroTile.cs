@@ -1,6 +1,7 @@
 using UnityEngine;
 
 
+using PelreBex.Data;
 using PelreBex.Data.Transfer;
 
 public class HeroTile : MonoBehaviour {
@@ -189,14 +190,14 @@ public class HeroTile : MonoBehaviour {
 				StaticAssetItem currency = StaticData.AssetList[0];
 				price.text = currency.Value.ToString();
 				//价格类型处理
-				if (currency.AssetType == 1)
+				if (currency.AssetType == (int)EnumAssetType.Diamond)
 				{
 					
 					priceIcon.GetComponent<UISprite>().spriteName = "diamond2";
 
 
 				}
-				else if (currency.AssetType == 2)
+				else if (currency.AssetType == (int)EnumAssetType.Coin)
 				{
 					priceIcon.GetComponent<UISprite>().spriteName = "money2";
 

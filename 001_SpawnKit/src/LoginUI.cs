@@ -86,7 +86,7 @@ public class LoginUI : BaseUI
 				this.LoginSuccssCallBack ();
 			}
 		} else {
-			if (result.MsgCode == 1003) {
+			if (result.MsgCode == (int)EnumMessageCode.RegisterExistsName) {
 				if (result.Data != null) {
 					if (string.IsNullOrEmpty (result.Data.HintName)) {
 						this.randomNameHandle (null);

@@ -2009,17 +2009,17 @@ public class PlayerController : MonoBehaviour
 		foreach (var spec in stageConfig.EvalList) // 组装副本关卡要求
 		{
 			f = 1;
-			if (spec.EvalType == 1) {
+			if (spec.EvalType == (int)EnumMissionCond.Distance) {
 				pair = evalPairs[EnumEvalTypeIdx.Distance];
 				f = 1000;
 				limitDistanceFlag = true;
 			}
-			else if (spec.EvalType == 2) {
+			else if (spec.EvalType == (int)EnumMissionCond.Time) {
 				pair = evalPairs[EnumEvalTypeIdx.Time];
 				limitTimeFlag = true;
 			}
 			else {
-				if (spec.EvalType == 4)
+				if (spec.EvalType == (int)EnumMissionCond.Rank)
 					pair = evalPairs[EnumEvalTypeIdx.Score];
 				else pair = evalPairs[EnumEvalTypeIdx.Items];
 				Invoke("Eval" + spec.EvalType.ToString("00"), 0);
@@ -2292,11 +2292,11 @@ public class PlayerController : MonoBehaviour
 		if (succFlag && stageIdx == DataHolder.GetMissionIndex(mapId)) {
 			PelreBex.Data.Transfer.StaticMissionItem curMission = UnityFrame.Cache.StaticCache.Instance.GetMissionStage(stageId);
 			foreach (var prize in curMission.PrizeList) {
-				if (prize.PrizeType == 2) {
+				if (prize.PrizeType == (int)PelreBex.Data.EnumAssetType.Coin) {
 					cache.coinPrize = coin + prize.PrizeValue;
 					coin += prize.PrizeValue;
 				}
-				else if (prize.PrizeType == 1) {
+				else if (prize.PrizeType == (int)PelreBex.Data.EnumAssetType.Diamond) {
 					cache.diamondPrize = prize.PrizeValue;
 					diamond += prize.PrizeValue;
 				}

@@ -1,3 +1,5 @@
+using PelreBex.Data;
+
 public class Strings
 {
     
@@ -34,13 +36,13 @@ public class Strings
         string name = TXT_COIN;
         switch (type)
         {
-            case 1:
+            case (int)EnumAssetType.Diamond:
                 name = TXT_DIAMOND;
                 break;
-            case 2:
+            case (int)EnumAssetType.Coin:
                 name = TXT_COIN;
                 break;
-            case 99:
+            case (int)EnumAssetType.Fund:
                 name = TXT_MONEY;
                 break;
         }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using PelreBex.Data;
 using PelreBex.Data.Transfer;
 using System.Collections.Generic;
 using UnityFrame.Cache;
@@ -57,7 +58,7 @@ public class UpgradeRoleUI : BaseUI {
 		StaticAssetItem csa = cost[0];
 		costTF.text = csa.Value.ToString();
 		costIcon.gameObject.SetActive(true);
-		costIcon.spriteName = csa.AssetType == 1 ? "diamond2" : "money2";
+		costIcon.spriteName = csa.AssetType == (int)EnumAssetType.Diamond ? "diamond2" : "money2";
 		costIcon.MakePixelPerfect();
 	}
 

@@ -429,7 +429,7 @@ namespace SpawnKit{
 				}
 				
 				// neeed turn
-				if(changeLaneFlag | TurnCore(turnPreSpeed, maxTurnAngle, tf)){
+				if(changeLaneFlag | TurnCore(turnPreSpeed, turnPostSpeed, tf)){
 					yield return 0;
 				}else{
 					//done
