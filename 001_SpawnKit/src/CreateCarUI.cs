@@ -394,36 +394,36 @@ public class CreateCarUI : BaseUI {
 		if( dtoCar == null ){
 			accelerationLv.text = "1";
 			accelerationFromTF.text = currentCarData.AccSpeedRaw + "m/s";
-			accelerationToTF.text = (float)(currentCarData.AccSpeedRaw + currentCarData.AccSpeedPlus) + "m/s";
-			accelerationBar.value = (float)(currentCarData.AccSpeedRaw/ currentCarData.AccSpeddMax);
+			accelerationToTF.text = (currentCarData.AccSpeedRaw + currentCarData.AccSpeedPlus) + "m/s";
+			accelerationBar.value = currentCarData.AccSpeedRaw/ currentCarData.AccSpeddMax;
 
 			highSpeedFromTF.text = currentCarData.MaxSpeedRaw + "km/h";
-			highSpeedToTF.text = (float)(currentCarData.MaxSpeedRaw + currentCarData.MaxSpeedPlus) + "km/h";
-			highSpeedBar.value = (float)(currentCarData.MaxSpeedRaw / currentCarData.MaxSpeedMax);
+			highSpeedToTF.text = (currentCarData.MaxSpeedRaw + currentCarData.MaxSpeedPlus) + "km/h";
+			highSpeedBar.value = currentCarData.MaxSpeedRaw / currentCarData.MaxSpeedMax;
 			highSpeedLv.text = "1";
 
 			fuelEconomyFromTF.text = currentCarData.MaxDistanceRaw + "km";
-			fuelEconomyToTF.text = (float)(currentCarData.MaxDistanceRaw + currentCarData.MaxDistancePlus) + "km";
-			fuelEconomyBar.value = (float)(currentCarData.MaxDistanceRaw / currentCarData.MaxDistanceMax);
+			fuelEconomyToTF.text = (currentCarData.MaxDistanceRaw + currentCarData.MaxDistancePlus) + "km";
+			fuelEconomyBar.value = currentCarData.MaxDistanceRaw / currentCarData.MaxDistanceMax;
 			fuelEconomyLv.text = "1";
 		} else{
-			float curAccSpeed = (float)(currentCarData.AccSpeedRaw + dtoCar.AccSpeedLv * currentCarData.AccSpeedPlus);
+			float curAccSpeed = currentCarData.AccSpeedRaw + dtoCar.AccSpeedLv * currentCarData.AccSpeedPlus;
 			accelerationFromTF.text = curAccSpeed + "m/s";
-			accelerationToTF.text = (curAccSpeed + (float)currentCarData.AccSpeedPlus ) + "m/s";
-			accelerationBar.value = curAccSpeed / (float)currentCarData.AccSpeddMax;
+			accelerationToTF.text = (curAccSpeed + currentCarData.AccSpeedPlus ) + "m/s";
+			accelerationBar.value = curAccSpeed / currentCarData.AccSpeddMax;
 			accelerationLv.text = dtoCar.AccSpeedLv.ToString();
 
-			float curMaxSpeed = (float)(currentCarData.MaxSpeedRaw + dtoCar.MaxSpeedLv * currentCarData.MaxSpeedPlus);
+			float curMaxSpeed = currentCarData.MaxSpeedRaw + dtoCar.MaxSpeedLv * currentCarData.MaxSpeedPlus;
 			highSpeedFromTF.text = curMaxSpeed + "km/h";
-			highSpeedToTF.text = (curMaxSpeed + (float)currentCarData.MaxSpeedPlus) + "km/h";
-			highSpeedBar.value = curMaxSpeed / (float)currentCarData.MaxSpeedMax;
+			highSpeedToTF.text = (curMaxSpeed + currentCarData.MaxSpeedPlus) + "km/h";
+			highSpeedBar.value = curMaxSpeed / currentCarData.MaxSpeedMax;
 			highSpeedLv.text = dtoCar.MaxSpeedLv.ToString();
 
 
-			float curMaxDistance = (float)(currentCarData.MaxDistanceRaw + dtoCar.MaxDistanceLv * currentCarData.MaxDistancePlus);
+			float curMaxDistance = currentCarData.MaxDistanceRaw + dtoCar.MaxDistanceLv * currentCarData.MaxDistancePlus;
 			fuelEconomyFromTF.text = curMaxDistance + "km";
-			fuelEconomyToTF.text = (curMaxDistance + (float)currentCarData.MaxDistancePlus) + "km";
-			fuelEconomyBar.value = curMaxDistance / (float)currentCarData.MaxDistanceMax;
+			fuelEconomyToTF.text = (curMaxDistance + currentCarData.MaxDistancePlus) + "km";
+			fuelEconomyBar.value = curMaxDistance / currentCarData.MaxDistanceMax;
 			fuelEconomyLv.text = dtoCar.MaxDistanceLv.ToString();
 
 			List<StaticAssetItem> accelerationCost = StaticCache.Instance.getCarLevelCost(dtoCar.AccSpeedLv + 1);

@@ -53,7 +53,7 @@ public class HeroTile : MonoBehaviour {
 
 	public void Set(bool value)
 	{
-		if (value == true)
+		if (value)
 		{
 			ownFlag.SetActive(!isLocked());
 			
@@ -88,9 +88,9 @@ public class HeroTile : MonoBehaviour {
 		
 			Components.Alert.Show(this.gameObject.transform.parent,
 				                      UnityFrame.Cache.StaticCache.Instance.GetMessageText(result),
-				                      (System.Action)(() =>{
+				                      () =>{
 				BearUIController.instance.CreatePanel.GetComponent<CreateRoleUI>().UpdateFocusMenu();
-			}), "UI", Components.Alert.TYPE.WARN);
+			}, "UI", Components.Alert.TYPE.WARN);
 		}
 
 	}

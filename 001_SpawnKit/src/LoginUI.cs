@@ -19,7 +19,7 @@ public class LoginUI : BaseUI
 
 
 	public event LoginCallBack LoginSuccssCallBack;
-	new void OnDisable(){
+	void OnDisable(){
 
 		UIEventListener.Get (this.confirmBtn).onClick -= this.SubmitHandle;
 		UIEventListener.Get (this.randomBtn).onClick -= this.randomNameHandle;
@@ -34,7 +34,7 @@ public class LoginUI : BaseUI
 
 
 
-	new void OnEnable ()
+	void OnEnable ()
 	{
 		UIEventListener.Get (this.confirmBtn).onClick += this.SubmitHandle;
 		UIEventListener.Get (this.randomBtn).onClick += this.randomNameHandle;

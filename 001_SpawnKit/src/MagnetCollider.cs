@@ -22,13 +22,13 @@ public class MagnetCollider : MonoBehaviour
         PropItemBase prop = col.GetComponent<PropItemBase>();
         if (prop == null) return;
 
-        if (enableProp == true && col.GetComponent<IPropAbsorbable>() == null)
+        if (enableProp && col.GetComponent<IPropAbsorbable>() == null)
             return;
 
-        if (enableProp == false && prop as PropCoin == null)
+        if (!enableProp && prop as PropCoin == null)
             return;
 
-        if (prop.gameObject.transform.position.z > base.gameObject.transform.position.z)
+        if (prop.gameObject.transform.position.z > gameObject.transform.position.z)
         {
             prop.Absorb(tf, 5f, PlayerController.instance.maxSpeed + 2f, 0.5f);
         }

@@ -662,10 +662,9 @@ public class PlayerInput : MonoBehaviour
     // 键盘ok
     private bool KeyOK()
     {
-		KeyCode key1 = (KeyCode)10;
         // Each of these keys counts as OK only on the frame it goes down, so holding a key raises
         // one event.
-        return Input.GetKeyDown(KeyCode.JoystickButton0) || Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(key1);
+        return Input.GetKeyDown(KeyCode.JoystickButton0) || Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown((KeyCode)10);
     }
 
     // 键盘cancel

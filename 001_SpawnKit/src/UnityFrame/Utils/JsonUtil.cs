@@ -8,8 +8,7 @@ namespace UnityFrame.Utils
         public static T FromJson<T>(string json)
             where T : class
         {
-            var ret = JsonReader.Deserialize<T>(json);
-            return ret;
+            return JsonReader.Deserialize<T>(json);
         }
 
         public static T FromJsonFile<T>(string filePath)

@@ -4,7 +4,7 @@ namespace UnityFrame.Utils
 {
     public sealed class SingletonRig<T> where T : class, new()
     {
-        private static T s_instnce = null;
+        private static T s_instance = null;
         private static readonly object s_lockRoot = new object();
 
         public static T Instance
@@ -13,35 +13,33 @@ namespace UnityFrame.Utils
             {
                 lock (s_lockRoot)
                 {
-                    if (null == s_instnce)
+                    if (null == s_instance)
                     {
-                        var tmp = new T();
-                        s_instnce = tmp;
+                        s_instance = new T();
                     }
                 }
 
-                return s_instnce;
+                return s_instance;
             }
         }
     }
 
     public sealed class SingletonXRig<T> where T : class
     {
-        private static T s_instnce = null;
+        private static T s_instance = null;
         private static readonly object s_lockRoot = new object();
 
         public static T Instance(Func<T> f)
         {
             lock (s_lockRoot)
             {
-                if (null == s_instnce)
+                if (null == s_instance)
                 {
-                    var tmp = f();
-                    s_instnce = tmp;
+                    s_instance = f();
                 }
             }
 
-            return s_instnce;
+            return s_instance;
         }
     }
 }
