@@ -188,15 +188,15 @@ public class BearUIController : MonoBehaviour
         int carnum = RoleInfo.RoleInfo.OnCarNo - 1;
         int heronum = RoleInfo.RoleInfo.OnHeroNo - 1 ;
 
-        foreach (GameObject PlayerHero in PlayerHeros)
+        foreach (GameObject go in PlayerHeros)
         {
-            PlayerHero.SetActive(false);
+            go.SetActive(false);
         }
         PlayerHero = PlayerHeros[heronum];
         PlayerHero.SetActive(true);
-        foreach (GameObject PlayerCar in PlayerCars)
+        foreach (GameObject go in PlayerCars)
         {
-            PlayerCar.SetActive(false);
+            go.SetActive(false);
         }
         PlayerCar = PlayerCars[carnum];
         PlayerCar.SetActive(true);

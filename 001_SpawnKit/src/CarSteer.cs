@@ -48,7 +48,7 @@ public class CarSteer : MonoBehaviour {
 
   float[] turnIndexes;
   float[] maxTurnAngles;
-  Vector3[] unitTunrAngles;
+  Vector3[] unitTurnAngles;
 
   float turnAngle;
 
@@ -59,17 +59,17 @@ public class CarSteer : MonoBehaviour {
 
     turnIndexes = new float[4];
     maxTurnAngles = new float[4];
-    unitTunrAngles = new Vector3[4];
+    unitTurnAngles = new Vector3[4];
 
     maxTurnAngles[TURNType4Car] = turnCarAngle.magnitude;
     maxTurnAngles[TURNType4Driver] = turnDriverAngle.magnitude;
     maxTurnAngles[TURNType4ForeWheels] = turnForeAngle.magnitude;
     maxTurnAngles[TURNType4RearWheels] = turnRearAngle.magnitude;
 
-    unitTunrAngles[TURNType4Car] = turnCarAngle.normalized;
-    unitTunrAngles[TURNType4Driver] = turnDriverAngle.normalized;
-    unitTunrAngles[TURNType4ForeWheels] = turnForeAngle.normalized;
-    unitTunrAngles[TURNType4RearWheels] = turnRearAngle.normalized;
+    unitTurnAngles[TURNType4Car] = turnCarAngle.normalized;
+    unitTurnAngles[TURNType4Driver] = turnDriverAngle.normalized;
+    unitTurnAngles[TURNType4ForeWheels] = turnForeAngle.normalized;
+    unitTurnAngles[TURNType4RearWheels] = turnRearAngle.normalized;
 
     hasWheels = foreWheels.Length > 0 || rearWheels.Length > 0;
   }
@@ -197,10 +197,10 @@ public class CarSteer : MonoBehaviour {
     // 转角设定
     for (int i = 0; i < tfs.Length; i++) {
       if (rollAngle == Vector3.zero) {
-        tfs[i].eulerAngles = unitTunrAngles[type] * turnAngle;
+        tfs[i].eulerAngles = unitTurnAngles[type] * turnAngle;
       }
       else {
-        tfs[i].eulerAngles = unitTunrAngles[type] * turnAngle;
+        tfs[i].eulerAngles = unitTurnAngles[type] * turnAngle;
       }
     }
     return true;

@@ -199,14 +199,14 @@ public class CreateCarUI : BaseUI {
 			return;
 		}
 
-		List<DTOCarItem> uesrCarList = result.Data.CarList;
-		if( uesrCarList == null || uesrCarList.Count <= 0 ){
+		List<DTOCarItem> userCarList = result.Data.CarList;
+		if( userCarList == null || userCarList.Count <= 0 ){
 			return;
 		}
 
 		DataHolder.UpdateAsset(result.Data.AssetList);
 
-		DTOCarItem newCar = uesrCarList[0];
+		DTOCarItem newCar = userCarList[0];
 		
 		DataHolder.UpdateCarItem(newCar);
 
@@ -313,8 +313,8 @@ public class CreateCarUI : BaseUI {
 			return;
 		}
 
-		List<DTOCarItem> uesrCarList = result.Data.CarList;
-		if( uesrCarList == null || uesrCarList.Count <= 0 ){
+		List<DTOCarItem> userCarList = result.Data.CarList;
+		if( userCarList == null || userCarList.Count <= 0 ){
 			return;
 		}
 
@@ -324,7 +324,7 @@ public class CreateCarUI : BaseUI {
 		
 		Invoke("HideLevelUpParticle",1.0f);
 		DataHolder.UpdateAsset(result.Data.AssetList);
-		DTOCarItem newCar = uesrCarList[0];
+		DTOCarItem newCar = userCarList[0];
 		
 		DataHolder.UpdateCarItem(newCar);
 		RenderCarProperty();
@@ -345,10 +345,10 @@ public class CreateCarUI : BaseUI {
 		starLevelFlag.spriteName = starLevel;
 		starLevelFlag.MakePixelPerfect();
 
-		int flag = starLevels.ToList().IndexOf(starLevel);
+		int rankIndex = starLevels.ToList().IndexOf(starLevel);
 
 		for (int i = 0,count = stars.Length ; i < count ; i++){
-			if( i <= flag )
+			if( i <= rankIndex )
 				stars[i].SetActive(true);
 			else
 				stars[i].SetActive(false);

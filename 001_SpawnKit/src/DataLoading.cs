@@ -11,9 +11,9 @@ public class DataLoading : MonoBehaviour {
     void Update () {
     }
 	
-	public void Init(bool flag)
+	public void Init(bool show)
 	{
-        if (flag)
+        if (show)
         {
             if(goBg != null)
             goBg.SetActive(true);

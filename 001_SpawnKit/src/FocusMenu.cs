@@ -40,8 +40,8 @@ public class FocusMenu : MonoBehaviour
         float posX = TargetObj.transform.localPosition.x;
         float posY = TargetObj.transform.localPosition.y;
         Vector3 localPosition = new Vector3(posX, posY, TargetObj.transform.localPosition.z);
-        Vector3 worlPosition = TargetObj.transform.parent.TransformPoint(localPosition);
-        UI_Prefab.transform.position = worlPosition;
+        Vector3 worldPosition = TargetObj.transform.parent.TransformPoint(localPosition);
+        UI_Prefab.transform.position = worldPosition;
         return UI_Prefab;
     }
 

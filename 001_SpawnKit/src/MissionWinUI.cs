@@ -33,15 +33,15 @@ public class MissionWinUI : BaseUI {
         // Reset to 0 so a dialog shown again does not flash the previous total before the tween's
         // first update.
         coinTF.text = "0";
-        int targetValute = PlayerCache.instance.coinPrize;
+        int targetValue = PlayerCache.instance.coinPrize;
         // A positive diamond prize takes precedence over any coin prize for both the amount and
         // the icon.
         if (PlayerCache.instance.diamondPrize > 0) {
-            targetValute = PlayerCache.instance.diamondPrize;
+            targetValue = PlayerCache.instance.diamondPrize;
         }
         // iTween moves a value from 0 to the target over one second and calls changeCoinText by
         // name on each step, so that method name must stay as written.
-        iTween.ValueTo (gameObject, iTween.Hash ("from", 0,"to", targetValute, "time", 1,"easetype", iTween.EaseType.easeInOutCubic,"onupdate","changeCoinText"));
+        iTween.ValueTo (gameObject, iTween.Hash ("from", 0,"to", targetValue, "time", 1,"easetype", iTween.EaseType.easeInOutCubic,"onupdate","changeCoinText"));
         
         int stageId = DataHolder.getCurrentMissionId ();
         var stage = UnityFrame.Cache.StaticCache.Instance.GetMissionStage (stageId);

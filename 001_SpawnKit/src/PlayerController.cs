@@ -820,7 +820,7 @@ public class PlayerController : MonoBehaviour
 		
 		int idx = (int)EnumBuffTimeType.CloakingTime;
 		float alpha = 0.5f;
-		SetClockingActive(alpha);
+		SetCloakingActive(alpha);
 		
 		while (arrBuffTime[idx] > 0) {
 			if (checkPause && cache.gamePause) {
@@ -833,18 +833,18 @@ public class PlayerController : MonoBehaviour
 				hintSeconds -= 0.3f;
 				
 				alpha += 0.05f;
-				SetClockingActive(alpha);
+				SetCloakingActive(alpha);
 			}
 			
 			yield return 0;
 		}
 		
-		SetClockingActive(1);
+		SetCloakingActive(1);
 		
 		cache.cloakingFlag = false;
 	}
 	
-	void SetClockingActive(float alpha)
+	void SetCloakingActive(float alpha)
 	{
 		alpha = Mathf.Clamp(alpha, 0, 1);
 		if (heroMatCs)

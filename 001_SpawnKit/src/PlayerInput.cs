@@ -636,7 +636,7 @@ public class PlayerInput : MonoBehaviour
     }
 
     // 获取鼠标滑动角度
-    public static float GetAngle(Vector3 form, Vector3 to)
+    public static float GetAngle(Vector3 from, Vector3 to)
     {
         // Returns the angle of the drag against the horizontal, in degrees between -90 and 90,
         // taken from the arctangent of dy/dx. From (0,0) to (10,10) gives 45. From (0,0) to
@@ -644,19 +644,19 @@ public class PlayerInput : MonoBehaviour
         // went.
         Vector3 selfPos = Vector3.zero;
         selfPos.x = to.x;
-        selfPos.y = form.y;
+        selfPos.y = from.y;
 
         float tVec_y = to.y - selfPos.y;
-        float tVec_x = selfPos.x - form.x;
+        float tVec_x = selfPos.x - from.x;
         float tagSlope;
         tagSlope = tVec_y / tVec_x;
         return RadToDegree(Mathf.Atan(tagSlope));
     }
     
-    public static float RadToDegree(float radius)
+    public static float RadToDegree(float radians)
     {
         // Converts radians to degrees, with pi taken as 3.1415926.
-        return radius * 180 / 3.1415926f;
+        return radians * 180 / 3.1415926f;
     }
 
     // 键盘ok

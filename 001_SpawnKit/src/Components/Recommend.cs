@@ -305,12 +305,12 @@ namespace Components
             List<DTOCarItem> userCars = DataHolder.GetUserDetailInfo().CarList;
             int carNo = -1;
 
-            foreach (StaticCarItem sheItem in cars)
+            foreach (StaticCarItem stcItem in cars)
             {
-                DTOCarItem carItem = DataHolder.getCarByNo(sheItem.CarNo);
-                if (null == carItem && sheItem.CarNo > DataHolder.GetUserBasicInfo().CarInfo.CarNo)
+                DTOCarItem carItem = DataHolder.getCarByNo(stcItem.CarNo);
+                if (null == carItem && stcItem.CarNo > DataHolder.GetUserBasicInfo().CarInfo.CarNo)
                 {
-                    carNo = sheItem.CarNo;
+                    carNo = stcItem.CarNo;
                     break;
                 }
             }

@@ -149,7 +149,7 @@ namespace SpawnKit
                     goEffect = Spawn();
                     // Pooled effects are activated through their own PoolItemBase. A plain
                     // instantiated copy is left as it was created.
-                    Relaod(goEffect);
+                    Reload(goEffect);
                 }
                 else
                 {
@@ -234,7 +234,7 @@ namespace SpawnKit
             return go;
         }
 
-        protected bool Relaod(GameObject go)
+        protected bool Reload(GameObject go)
         {
             // Returns false, and activates nothing, when the object has no PoolItemBase.
             PoolItemBase item = go.GetComponent<PoolItemBase>();

@@ -131,17 +131,17 @@ namespace SpawnKit{
             int maxNum = pooledObjs[clsId].Count;
             int nowIdx = pooledIndexes[clsId];
             GameObject go;
-			bool flag = false;
+			bool reqPoolItem = false;
 			if(clsId < rawPairs.Count){
-				flag = rawPairs[clsId].reqPoolItem;
+				reqPoolItem = rawPairs[clsId].reqPoolItem;
 			}
             for (int i = nowIdx; i < maxNum; i++){
-                if(this.TryPop(out go, clsId, i, maxNum, flag)){
+                if(this.TryPop(out go, clsId, i, maxNum, reqPoolItem)){
                     return go;
                 }
             }
             for (int i = 0; i < nowIdx; i++){
-                if(this.TryPop(out go, clsId, i, maxNum, flag)){
+                if(this.TryPop(out go, clsId, i, maxNum, reqPoolItem)){
                     return go;
                 }
             }

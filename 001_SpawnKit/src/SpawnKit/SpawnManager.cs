@@ -106,10 +106,10 @@ namespace SpawnKit {
         }
       }
 
-      StartCoroutine(SpwanCore(lastLen + spawnLen));
+      StartCoroutine(SpawnCore(lastLen + spawnLen));
     }
 
-    IEnumerator SpwanCore(int tillLen) {
+    IEnumerator SpawnCore(int tillLen) {
       foreach (var item in spawnObjs) {
         StartCoroutine(item.Spawn(spawnLen, tillLen));
       }

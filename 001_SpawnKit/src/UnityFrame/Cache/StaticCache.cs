@@ -105,14 +105,14 @@ namespace UnityFrame.Cache
             }
 
             int iLCount = 0;
-            int iPころう = 0;
+            int iLevelStep = 0;
 
             foreach (var oHero in _data.HeroList)
             {
                 iLCount = 0;
 
                 //Levelの増加分は
-                iPころう = oHero.MaxLv/5;
+                iLevelStep = oHero.MaxLv/5;
 
                 //Buffの増加分は
                 foreach (var item in _data.HeroBuffList)
@@ -121,23 +121,23 @@ namespace UnityFrame.Cache
                     switch (iLCount)
                     {
                         case 1:
-                            oHero.MaxProp1 = iPころう * (item.BuffPer + item.BuffVal);
+                            oHero.MaxProp1 = iLevelStep * (item.BuffPer + item.BuffVal);
                             break;
 
                         case 2:
-                            oHero.MaxProp2 = iPころう * (item.BuffPer + item.BuffVal);
+                            oHero.MaxProp2 = iLevelStep * (item.BuffPer + item.BuffVal);
                             break;
 
                         case 3:
-                            oHero.MaxProp3 = iPころう * (item.BuffPer + item.BuffVal);
+                            oHero.MaxProp3 = iLevelStep * (item.BuffPer + item.BuffVal);
                             break;
 
                         case 4:
-                            oHero.MaxProp4 = iPころう * (item.BuffPer + item.BuffVal);
+                            oHero.MaxProp4 = iLevelStep * (item.BuffPer + item.BuffVal);
                             break;
 
                         case 5:
-                            oHero.MaxProp5 = iPころう * (item.BuffPer + item.BuffVal);
+                            oHero.MaxProp5 = iLevelStep * (item.BuffPer + item.BuffVal);
                             break;
                     }
                 }
